@@ -1,0 +1,397 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Threading;
+using System.Threading.Tasks;
+using GameUpdateService.Exceptions;
+using NCLog;
+
+namespace GameUpdateService.Helpers
+{
+    public class HttpWebRequester
+    {
+        #region Fields
+
+        /// <summary>
+        /// 600000 ms, so each request or stream read may wait up to ten minutes before timing out.
+        /// </summary>
+        private const Int32 RequestTimeout = 600000;
+
+        /// <summary>
+        /// Not read by the methods here; the retry count comes from _downloadFileTryLimit.
+        /// </summary>
+        private const Int32 DownloadFileRetryCount = 2;
+
+        /// <summary>
+        /// Total attempts per download, so a file gets one try plus two retries before the last
+        /// error is rethrown.
+        /// </summary>
+        private readonly Int32 _downloadFileTryLimit = 3;
+
+        #endregion Fields
+
+        #region Delegates and Events
+
+        /// <summary>
+        /// The argument is a byte delta, not a running total: resumed bytes are reported once, then
+        /// each chunk's size.
+        /// </summary>
+        public delegate void DownloadProgressDelegate(long downloadSize);
+
+        public event DownloadProgressDelegate DownloadProgressChanged;
+
+        #endregion Delegates and Events
+
+        /// <summary>
+        /// Queries each URL's Content-Length one after another. A null list gives an empty map,
+        /// null URLs are skipped, and duplicates keep the last value. Any failure, cancellation
+        /// included, is logged and yields null, not an exception.
+        /// </summary>
+        public async Task<Dictionary<string, long>> GetFileTotalSize(IList<string> urls, CancellationToken token)
+        {
+            var fileSizeDictionary = new Dictionary<string, long>();
+            if (urls == null)
+            {
+                return fileSizeDictionary;
+            }
+
+            try
+            {
+                foreach (var url in urls)
+                {
+                    if (url == null)
+                    {
+                        continue;
+                    }
+
+                    if (!fileSizeDictionary.ContainsKey(url))
+                    {
+                        fileSizeDictionary.Add(
+                            url,
+                            await Task.Run(() => GetContentLengthFromUrlAsync(url)));
+                    }
+                    else
+                    {
+                        fileSizeDictionary[url] = await Task.Run(() => GetContentLengthFromUrlAsync(url));
+                    }
+
+                    // Cancellation is checked only after each size request completes, so one in
+                    // flight still runs to its timeout.
+                    if (token.IsCancellationRequested)
+                    {
+                        token.ThrowIfCancellationRequested();
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                Logger.Instance.Error(e);
+                return null;
+            }
+
+            return fileSizeDictionary;
+        }
+
+        /// <summary>
+        /// Returns the server's Content-Length, which is -1 when the response omits it, so callers
+        /// comparing sizes never match in that case.
+        /// </summary>
+        public async Task<long> GetContentLengthFromUrlAsync(string url)
+        {
+            long contentLength = 0;
+            try
+            {
+                using (var response = await CreateHttpWebRequest(url).GetResponseAsync())
+                {
+                    contentLength = ((HttpWebResponse)response).ContentLength;
+                }
+            }
+            catch (WebException e)
+            {
+                Logger.Instance.Error(e);
+                throw;
+            }
+            catch (Exception e)
+            {
+                Logger.Instance.Error(e);
+                throw;
+            }
+
+            return contentLength;
+        }
+
+        /// <summary>
+        /// Every request gets the ten-minute timeout; nothing else is set here.
+        /// </summary>
+        private HttpWebRequest CreateHttpWebRequest(string url)
+        {
+            var webRequest = (HttpWebRequest)WebRequest.Create(url);
+            webRequest.Timeout = RequestTimeout;
+
+            return webRequest;
+        }
+
+        /// <summary>
+        /// Downloads by appending to downloadFilePath and resuming from its current length. An
+        /// existing file whose length equals the remote size is left as it is. All errors except
+        /// cancellation come out wrapped in FileDownloadWriteException.
+        /// </summary>
+        public async Task DownloadFileByHttpWebRequest(
+            CancellationToken cancellationToken,
+            string downloadFilePath,
+            string url,
+            bool isSendProgress = true)
+        {
+            long localFileSize = 0;
+            var statusCode = -1;
+            var endPointIp = string.Empty;
+            var exceptionHistory = string.Empty;
+            try
+            {
+                var triedCount = 0;
+                // Pre-increment makes triedCount 1, 2, 3 inside the loop, so with a limit of 3
+                // there are three attempts.
+                while (++triedCount <= _downloadFileTryLimit)
+                {
+                    try
+                    {
+                        var fileInfo = new FileInfo(downloadFilePath);
+
+                        var folderName = Path.GetDirectoryName(fileInfo.FullName);
+
+                        // A new folder cannot hold a partial file, so the download starts at byte
+                        // 0.
+                        if (!Directory.Exists(folderName))
+                        {
+                            Directory.CreateDirectory(folderName);
+                            localFileSize = 0;
+                        }
+                        else if (fileInfo.Exists)
+                        {
+                            // Re-read on every attempt, so a retry resumes after whatever the
+                            // failed attempt appended.
+                            localFileSize = fileInfo.Length;
+
+                            if (isSendProgress)
+                            {
+                                // Reports the bytes already on disk first, so the chunk deltas
+                                // that follow add up to the file's full size.
+                                DownloadProgressChanged?.Invoke(localFileSize);
+                            }
+
+                            // Sizes are compared by equality only; a local file longer than the
+                            // remote one is not caught here and is requested again from its own
+                            // length.
+                            if (await GetContentLengthFromUrlAsync(url) == localFileSize)
+                            {
+                                return;
+                            }
+                        }
+
+                        if (cancellationToken.IsCancellationRequested)
+                        {
+                            cancellationToken.ThrowIfCancellationRequested();
+                        }
+
+                        var httpWebRequest = CreateHttpWebRequest(url);
+                        // Range request from the local length; with 0 the whole file is asked for.
+                        httpWebRequest.AddRange(localFileSize);
+
+                        // Declared before assignment so the lambda can remove itself from the
+                        // service point after its first call.
+                        BindIPEndPoint endPointdelegate = null;
+                        endPointdelegate = (servicePoint, remoteEndPoint, retryCount) =>
+                        {
+                            var sp = httpWebRequest.ServicePoint;
+                            sp.BindIPEndPointDelegate = (BindIPEndPoint)
+                                    Delegate.Remove(sp.BindIPEndPointDelegate, endPointdelegate);
+                            // Records the remote endpoint for the error report; returning null
+                            // lets the system pick the local endpoint.
+                            endPointIp = remoteEndPoint.ToString();
+                            return null;
+                        };
+
+                        var servicePoint = httpWebRequest.ServicePoint;
+                        servicePoint.BindIPEndPointDelegate = (BindIPEndPoint)
+                            Delegate.Combine(servicePoint.BindIPEndPointDelegate, endPointdelegate);
+
+                        // Append mode keeps the earlier bytes so the ranged response continues the
+                        // file instead of overwriting it.
+                        using (var saveFileStream = new FileStream(
+                            downloadFilePath,
+                            FileMode.Append,
+                            FileAccess.Write,
+                            FileShare.ReadWrite))
+                        {
+                            // The synchronous GetResponse blocks the caller's thread until headers
+                            // arrive or the timeout expires.
+                            using (var webResponse = httpWebRequest.GetResponse())
+                            {
+                                using (var respStream = webResponse.GetResponseStream())
+                                {
+                                    var buffer = new byte[4096];
+
+                                    if (webResponse is HttpWebResponse httpRes)
+                                    {
+                                        statusCode = (int)httpRes.StatusCode;
+                                    }
+
+                                    var bytesRead = await respStream.ReadAsync(
+                                        buffer,
+                                        0,
+                                        buffer.Length,
+                                        cancellationToken);
+
+                                    while (bytesRead > 0)
+                                    {
+                                        await saveFileStream.WriteAsync(buffer, 0, bytesRead, cancellationToken);
+
+                                        if (isSendProgress)
+                                        {
+                                            DownloadProgressChanged?.Invoke(bytesRead);
+                                        }
+
+                                        bytesRead = await respStream.ReadAsync(
+                                            buffer,
+                                            0,
+                                            buffer.Length,
+                                            cancellationToken);
+                                    }
+                                }
+                            }
+                        }
+
+                        // Reaching here means the response stream ended without error, so no more
+                        // attempts are made.
+                        return;
+                    }
+                    catch (OperationCanceledException)
+                    {
+                        // Cancellation is rethrown at once so it never uses up retries.
+                        throw;
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Instance.Error(ex);
+
+                        // Builds "[1]: msg [2]: msg " so the final exception carries every
+                        // attempt's failure.
+                        exceptionHistory += $"[{triedCount}]: {ex.Message} ";
+                        if (triedCount >= _downloadFileTryLimit)
+                        {
+                            throw;
+                        }
+                    }
+                }
+            }
+            catch (OperationCanceledException ex)
+            {
+                Logger.Instance.Error(ex);
+                throw;
+            }
+            catch (WebException ex)
+            {
+                // The status comes from the failed response itself, not from an earlier successful
+                // attempt.
+                var sc = -1;
+                if (ex.Response is HttpWebResponse httpResponse)
+                {
+                    sc = (int)httpResponse.StatusCode;
+                }
+
+                var realEx = new FileDownloadWriteException("DownloadFileByHttpWebRequest", ex)
+                {
+                    EndPointIp = endPointIp,
+                    StatusCode = sc,
+                    Uri = url,
+                    FilePath = downloadFilePath,
+                    DetailMsg = ex.Status.ToString(),
+                    ExceptionHistory = exceptionHistory
+                };
+
+                Logger.Instance.Error(realEx);
+                throw realEx;
+            }
+            catch (Exception ex)
+            {
+                var realEx = new FileDownloadWriteException("DownloadFileByHttpWebRequest", ex)
+                {
+                    EndPointIp = endPointIp,
+                    StatusCode = statusCode,
+                    Uri = url,
+                    FilePath = downloadFilePath,
+                    ExceptionHistory = exceptionHistory,
+                };
+
+                Logger.Instance.Error(realEx);
+                throw realEx;
+            }
+        }
+
+        /// <summary>
+        /// Downloads url to "tempPath.zip", unpacks it if the URL contains ".zip", hashes tempPath,
+        /// and deletes both files. Any failure or cancellation gives null. Appending means
+        /// leftovers from an earlier run are kept in the archive.
+        /// </summary>
+        public async Task<string> GetHashValueFileByHttpWebRequest(
+            CancellationToken cancellationToken,
+            string url,
+            string tempPath)
+        {
+            try
+            {
+                var httpWebRequest = CreateHttpWebRequest(url);
+                // Cancellation aborts the request, which makes pending reads fail and end up in
+                // the catch blocks.
+                cancellationToken
+                    .Register(httpWebRequest.Abort);
+
+                string hashValue = null;
+                using (var saveFileStream = new FileStream($@"{tempPath }.zip", FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
+                {
+                    using (var httpWebResponse = httpWebRequest.GetResponse())
+                    {
+                        using (var respStream = httpWebResponse.GetResponseStream())
+                        {
+                            var buffer = new byte[4096];
+                            var bytesRead = await respStream.ReadAsync(buffer, 0, buffer.Length, cancellationToken);
+                            while (bytesRead > 0)
+                            {
+                                await saveFileStream.WriteAsync(buffer, 0, bytesRead, cancellationToken);
+                                bytesRead = await respStream.ReadAsync(buffer, 0, buffer.Length, cancellationToken);
+                            }
+                        }
+                    }
+                }
+
+                if (url.Contains(".zip"))
+                {
+                    FilePatchHelper.DeCompressFiles($@"{tempPath }.zip", tempPath);
+                    hashValue = FilePatchHelper.MakeFileHash(tempPath);
+                }
+                else
+                {
+                    // Without ".zip" in the URL nothing writes tempPath itself, so the hash is
+                    // taken of whatever is already there.
+                    hashValue = FilePatchHelper.MakeFileHash(tempPath);
+                }
+
+                File.Delete($@"{tempPath }.zip");
+                File.Delete(tempPath);
+
+                return hashValue;
+            }
+            catch (OperationCanceledException ocEx)
+            {
+                Logger.Instance.Error(ocEx);
+                return null;
+            }
+            catch (Exception ex)
+            {
+                Logger.Instance.Error(ex);
+                return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using GameUpdateService.Models;
+
+namespace GameUpdateService.Updaters.Lineage1
+{
+    /// <summary>
+    /// Gets a phase's start, progress and completion events.
+    /// </summary>
+    internal interface IL1Subscriber
+    {
+        void OnStarted(FileCountUpdateStarted obj);
+
+        void OnProgress(FileCountReporter obj);
+
+        void OnCompleted(L1UpdateResult obj);
+    }
+}

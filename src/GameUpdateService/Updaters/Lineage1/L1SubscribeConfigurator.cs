@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+
+namespace GameUpdateService.Updaters.Lineage1
+{
+    internal class L1SubscribeConfigurator
+    {
+        internal IDictionary<L1UpdatePhase, IL1Subscriber> Subscriber { get; } =
+            new Dictionary<L1UpdatePhase, IL1Subscriber>();
+
+        /// <summary>
+        /// One subscriber per phase; adding again replaces the earlier one.
+        /// </summary>
+        public void AddStateHandler(L1UpdatePhase phase, IL1Subscriber subscriber)
+        {
+            if (Subscriber.ContainsKey(phase))
+            {
+                Subscriber[phase] = subscriber;
+
+                return;
+            }
+
+            Subscriber.Add(phase, subscriber);
+        }
+
+        /// <summary>
+        /// The provider shares this dictionary, so later AddStateHandler calls still reach it.
+        /// </summary>
+        public IL1SubscribeProvider Build()
+        {
+            return new L1SubscribeProvider(Subscriber);
+        }
+    }
+}
