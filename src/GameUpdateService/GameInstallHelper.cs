@@ -1,5 +1,6 @@
 using System;
 using Gaffeine.Data;
+using Gaffeine.Data.AppLanguages;
 using System.IO;
 using GameUpdateService.Models;
 

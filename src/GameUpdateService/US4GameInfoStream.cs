@@ -648,9 +648,7 @@ namespace GameUpdateService
                         // The legacy numeric code is cast to LegacyUpdateMethodCode and mapped
                         // through ToUpdateMethod.
                         _CurrentGameInfo.UpdateMethod = ((LegacyUpdateMethodCode)ack.UpdateMethodCode).ToUpdateMethod();
-                        // AutoExeFlag was set a few lines above and is overwritten here from
-                        // AutoExitFlag, so the AutoExeFlag value from the reply is not kept.
-                        _CurrentGameInfo.AutoExeFlag = Convert.ToInt32(ack.AutoExitFlag);
+                        _CurrentGameInfo.AutoExitFlag = Convert.ToInt32(ack.AutoExitFlag);
                         _CurrentGameInfo.HideFlag = Convert.ToInt32(ack.HideFlag);
 
                         Logger.Instance.Debug($"GameInfoLaunchAcknowledgement: ");

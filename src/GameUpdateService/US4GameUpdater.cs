@@ -1,5 +1,6 @@
 using Gaffeine.Controls.Helpers;
 using Gaffeine.Data;
+using Gaffeine.Data.Models.Games;
 using Gaffeine.Data.Models;
 using Gaffeine.Data.Models.Update;
 using GameUpdateService.Helpers;
@@ -11,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using FileInfo = System.IO.FileInfo;
 using System.Threading.Tasks;
 
 namespace GameUpdateService
@@ -212,20 +214,20 @@ namespace GameUpdateService
                 {
                     switch (common.What)
                     {
-                        case CommonParameterType.ShowProgressIndicator:
+                        case CommonParameterType.UsingLevelUpdaterPercentage:
                             // Params is expected to be an object array of the flag and the
                             // indicator position; other shapes throw here.
                             ShowProgressIndicator = (bool)((object[])common.Params)[0];
                             ProgressIndicatorPosition = Convert.ToDouble(((object[])common.Params)[1]);
                             break;
 
-                        case CommonParameterType.ProgressOfMemoryStream:
+                        case CommonParameterType.UpdatingPrepareProgress:
                             Progress = (float)((object[])common.Params)[0];
                             break;
 
                         // Once this step is reached the game is playable while the remaining
                         // levels download.
-                        case CommonParameterType.GameLevelUpdateProcessStep:
+                        case CommonParameterType.UpdaterSubStatus:
                             CanStartGame = true;
                             IsLevelUpdatePossibleGameStatus = true;
                             break;
@@ -247,7 +249,7 @@ namespace GameUpdateService
             var files = new LanguagePackageUpdateFiles();
             // Returns null when the game has no language package map; otherwise the selected
             // locale becomes the included file and all others are excluded.
-            var languagePackageFiles = Game.MapInfo[GameInfoKind.LanguagePackage];
+            var languagePackageFiles = Game.MapInfo[GameInfoKind.LanguagePakInfo];
             if (languagePackageFiles != null)
             {
                 foreach (var container in languagePackageFiles)
@@ -283,8 +285,8 @@ namespace GameUpdateService
             OnStatusChanged(UpdaterStatus.FileCheck, UpdaterSubStatus.None, false);
             PropertyBag.Clear();
 
-            // File check always runs the updater in Recover mode.
-            _Updater = US4UpdaterFactory.Creator(UpdateMode.Recover);
+            // File check always runs the factory's file-check updater.
+            _Updater = US4UpdaterFactory.Creator(UpdateMode.FileCheck);
             _Updater.Init(Game, InstallPath, GetLanguagePackageUpdateFileList());
             _Updater.UpdateStart += () =>
             {
@@ -430,7 +432,7 @@ namespace GameUpdateService
 
             // Level progress only counts when the patch attribute "use" is "on"; a missing map
             // entry or key compares null against "on" and skips this check.
-            if (Game.MapAttribute[GameInfoKind.Patch]?.FirstOrDefault(x => x.Key == "use").Value == "on")
+            if (Game.MapAttribute[GameInfoKind.LevelUpdateInfo]?.FirstOrDefault(x => x.Key == "use").Value == "on")
             {
                 // A negative local level is never treated as needing level updates.
                 if (_LocalLevel > -1 && _TotalLevel > _LocalLevel)
@@ -482,7 +484,7 @@ namespace GameUpdateService
             _DownloadIndex = IniHelper.ReadIniFile("VersionInfo", "DownloadIndex", filePath) == string.Empty ? 0 : Convert.ToInt32(IniHelper.ReadIniFile("VersionInfo", "DownloadIndex", filePath));
             // A missing "total" attribute yields null, which Convert.ToInt32 turns into 0, so no
             // level update is ever requested in that case.
-            _TotalLevel = Convert.ToInt32(Game.MapAttribute[GameInfoKind.Patch]?.FirstOrDefault(x => x.Key == "total").Value);
+            _TotalLevel = Convert.ToInt32(Game.MapAttribute[GameInfoKind.LevelUpdateInfo]?.FirstOrDefault(x => x.Key == "total").Value);
         }
 
         public override bool NeedsLanguagePackageUpdateAsync()
@@ -491,7 +493,7 @@ namespace GameUpdateService
             if (_Updater?.Mode == UpdateMode.FileCheck) //파일체크 마지막 판별에는 패스
                 return false;
 
-            if (Game.MapInfo[GameInfoKind.LanguagePackage] == null)
+            if (Game.MapInfo[GameInfoKind.LanguagePakInfo] == null)
                 return false;
 
             var filePath = Path.Combine(InstallPath, $"VersionInfo_{Game.GameId}.ini");

@@ -4,7 +4,6 @@ using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 
 
-using L1UpdaterLib;
 using SevenZip;
 
 using System.Xml.Serialization;

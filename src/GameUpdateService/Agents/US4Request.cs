@@ -7,7 +7,7 @@ namespace GameUpdateService.Agents
     /// One queued request. Guid groups the requests of a single GetGameAsync call, and Completed is
     /// set by the request loop after its reply is handled.
     /// </summary>
-    public class US4Request
+    internal class US4Request
     {
         public WelvelioLuacherToUpdateServerCommands Command { get; set; }
         public string GameId { get; set; }

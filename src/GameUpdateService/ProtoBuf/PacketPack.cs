@@ -8,7 +8,7 @@ namespace GameUpdateService.ProtoBuf
         /// <summary>
         /// Convenience constructor; the data is stored as given.
         /// </summary>
-        public static PacketPack Factory(ushort _command, object _data)
+        public static PacketPack Factory<T>(ushort _command, T _data)
         {
             return new PacketPack()
             {

@@ -4,6 +4,7 @@ using Gaffeine.Data;
 using Gaffeine.Data.AppLanguages;
 using Gaffeine.Data.Models;
 using Gaffeine.Data.Models.Games;
+using GameUpdateService.Updaters.Utils;
 using GalaSoft.MvvmLight;
 using System.Threading.Tasks;
 

@@ -75,7 +75,7 @@ namespace GameUpdateService.Updaters
             string filePath = Path.Combine(this.DownloadPath, this.InstallerExecutionFilePath);
 
             var installerType = GameInstallHelper.DetectInstallerType(filePath);
-            if (installerType == InstallerType.Unknown)
+            if (installerType == InstallerType.None)
             {
                 this.OnStatusChanged(this.Status, UpdaterSubStatus.ErrorOccured);
                 return;
@@ -116,7 +116,7 @@ namespace GameUpdateService.Updaters
                     psi = new ProcessStartInfo("msiexec.exe", msi) { };
                     break;
 
-                case InstallerType.Unknown:
+                case InstallerType.None:
                 default:
                     break;
             }

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using GameUpdateService.Models;
-using GameUpdateService.UI.State;
 
 namespace GameUpdateService.Updaters.Lineage1
 {

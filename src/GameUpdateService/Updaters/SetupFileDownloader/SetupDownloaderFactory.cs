@@ -1,4 +1,5 @@
 using Gaffeine.Data;
+using Gaffeine.Data.Models.Games;
 using Gaffeine.Data.Models.Update;
 
 namespace GameUpdateService.Updaters.SetupFileDownloader

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using FileInfo = System.IO.FileInfo;
 
 namespace GameUpdateService.Updaters.SetupFileDownloader
 {

@@ -1,7 +1,6 @@
 using Gaffeine.Data;
 using Gaffeine.Data.Models;
 using Gaffeine.Data.Models.Update;
-using Nc.Application.Launcher.Services.Updater.Gauntlet;
 using UpdateManager;
 
 namespace GameUpdateService.Updaters.US4Updater

@@ -47,7 +47,7 @@ namespace GameUpdateService.Updaters.US4Updater
             foreach (var fInfo in fileInfoMapList)
             {
                 //패치 파일을 찾는다.
-                if (_PatchInfo.NewPatchInfoMap.Find(fInfo.Key, out var pInfo) == FileInfoMapError.NoError)
+                if (_PatchInfo.NewPatchInfoMap.Find(fInfo.Key, out var pInfo) == FileInfoMapError.None)
                 {
                     _DownloadTotalSize += pInfo.FileSize;
 

@@ -8,7 +8,6 @@ namespace GameUpdateService.Updaters.US4Updater
     using GameUpdateService.Helpers;
     using GameUpdateService.Updaters.Abstraction;
     using GameUpdateService.Updaters.US4Updater.US4UpdateMode;
-    using L1UpdaterLib.Utils;
     using NCLog;
     using System;
     using System.IO;
@@ -83,7 +82,7 @@ namespace GameUpdateService.Updaters.US4Updater
                         //업데이트를 추가한다.
                         var key = patchInfoMapList[i].Key;
 
-                        if (patchInfo.NewFileInfoMap.Find(key, out var fileInfoMap) != FileInfoMapError.NoError)
+                        if (patchInfo.NewFileInfoMap.Find(key, out var fileInfoMap) != FileInfoMapError.None)
                         {
                             OnUpdateError(new UpdateErrorData() { ErrorCode = (int)NCUpdaterError.MakePatchInfoError, DetailErrorMsg = $"MS_{key}" });
                             return false;
@@ -103,7 +102,7 @@ namespace GameUpdateService.Updaters.US4Updater
                     {
                         var pInfoKey = patchInfoMapList[i].Key + ".dlt";
 
-                        if (patchInfoMap.Find(pInfoKey, out var newPInfo) != FileInfoMapError.NoError)
+                        if (patchInfoMap.Find(pInfoKey, out var newPInfo) != FileInfoMapError.None)
                         {
                             OnUpdateError(new UpdateErrorData() { ErrorCode = (int)NCUpdaterError.MakePatchInfoError, DetailErrorMsg = $"MF2_{pInfoKey}" });
                             return false;
@@ -111,7 +110,7 @@ namespace GameUpdateService.Updaters.US4Updater
 
                         var fInfoKey = patchInfoMapList[i].Key;
 
-                        if (patchInfo.NewFileInfoMap.Find(fInfoKey, out var fileInfoMap) != FileInfoMapError.NoError)
+                        if (patchInfo.NewFileInfoMap.Find(fInfoKey, out var fileInfoMap) != FileInfoMapError.None)
                         {
                             OnUpdateError(new UpdateErrorData() { ErrorCode = (int)NCUpdaterError.MakePatchInfoError, DetailErrorMsg = $"MF3_{fInfoKey}" });
                             return false;
@@ -124,7 +123,7 @@ namespace GameUpdateService.Updaters.US4Updater
                             continue;
                         }
 
-                        UpdateFileInfo uFileInfo = new UpdateFileInfo(fileInfoMap, newPInfo, UpdateFileType.Patch, _RepositoryAddress, _Game.GameId, this._PatchInfo.NewGlobalVersion);
+                        UpdateFileInfo uFileInfo = new UpdateFileInfo(fileInfoMap, newPInfo, UpdateFileType.Changed, _RepositoryAddress, _Game.GameId, this._PatchInfo.NewGlobalVersion);
                         patchInfo.UpdateInfoMap[1].Add(uFileInfo);
                     }
 

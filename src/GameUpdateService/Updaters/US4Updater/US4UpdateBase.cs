@@ -185,7 +185,7 @@ namespace GameUpdateService.Updaters.US4Updater
             _GlobalVersionCount = _RemoteGlobalVersion - LocalGlobalVersion;
             _DownloadIndex = IniHelper.ReadIniFile("VersionInfo", "DownloadIndex", localLevelFile) == string.Empty ? 0 : Convert.ToInt32(IniHelper.ReadIniFile("VersionInfo", "DownloadIndex", localLevelFile));
 
-            _TotalLevel = Convert.ToInt32(_Game.MapAttribute[GameInfoKind.US4]?.FirstOrDefault(x => x.Key == "total").Value);
+            _TotalLevel = Convert.ToInt32(_Game.MapAttribute[GameInfoKind.LevelUpdateInfo]?.FirstOrDefault(x => x.Key == "total").Value);
         }
 
         protected async Task<bool> DownloadByHttpWebRequester(CancellationToken token, string destinationPath, string url, HttpWebRequester.DownloadProgressDelegate callback, bool isSend = true)

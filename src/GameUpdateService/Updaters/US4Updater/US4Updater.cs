@@ -129,7 +129,7 @@ namespace GameUpdateService.Updaters.US4Updater
                 _IsSameFileInfoMapHash = string.Equals(FilePatchHelper.MakeFileHash(localFileInfoPath), remoteFileInfoHash, StringComparison.OrdinalIgnoreCase);
             }
 
-            if (_Game.MapAttribute[GameInfoKind.GameGlobalOption]?.FirstOrDefault(x => x.Key == "use").Value == "on" && _TotalLevel > _LocalLevel)
+            if (_Game.MapAttribute[GameInfoKind.LevelUpdateInfo]?.FirstOrDefault(x => x.Key == "use").Value == "on" && _TotalLevel > _LocalLevel)
             {
                 Mode = UpdateMode.Level;
             }

@@ -1,0 +1,11 @@
+namespace Gaffeine.Data.Enums
+{
+    /// <summary>How a game is kept up to date.</summary>
+    public enum UpdateMethod
+    {
+        None = 0,
+        Launcher,
+        GameClient,
+        Installer
+    }
+}
