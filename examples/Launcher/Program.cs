@@ -92,15 +92,20 @@ namespace Launcher
         {
             var updater = new MockUpdater(game);
             Subscribe(updater);
+            var ranApp = false;
             updater.StatusChanged += (sender, e) =>
             {
-                if (e.SubStatus == UpdaterSubStatus.CompleteRunApp)
+                ranApp |= e.SubStatus == UpdaterSubStatus.CompleteRunApp;
+                // An install ends in UpdateGame/Standby once the app could run. Mono's dispatcher
+                // acts on the shutdown after the next queued operation.
+                if (ranApp && e.SubStatus == UpdaterSubStatus.Standby)
                 {
-                    Dispatcher.CurrentDispatcher.BeginInvokeShutdown(DispatcherPriority.Background);
+                    Dispatcher.CurrentDispatcher.InvokeShutdown();
+                    Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() => { }));
                 }
             };
             StartInputReader(updater, Dispatcher.CurrentDispatcher);
-            Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() => updater.InstallGameAsync()));
+            Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() => updater.InstallGameAsync()));
             Dispatcher.Run();
             return _ExitCode;
         }
@@ -138,7 +143,7 @@ namespace Launcher
                     if (action != null)
                     {
                         if (dispatcher != null)
-                            dispatcher.BeginInvoke(new Action(() => action()));
+                            dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() => action()));
                         else
                             action();
                     }
