@@ -87,7 +87,7 @@ namespace GameUpdateService.Helpers
                 var _decoder = new Decoder();
 
                 using (var inputFileStream = new FileStream(inputFile, FileMode.Open))
-                using (var outputFileStream = new FileStream(outputFile, FileMode.OpenOrCreate))
+                using (var outputFileStream = new FileStream(outputFile, FileMode.Create))
                 {
                     var properties = new byte[5];
                     inputFileStream.Read(properties, 0, 5);
