@@ -8,6 +8,7 @@ namespace GameUpdateService.Updaters.US4Updater
     {
         protected override async Task StartUpdateAsync()
         {
+            Mode = Gaffeine.Data.Models.Update.UpdateMode.FileCheck;
             PreparationPercentage = 100;
             await base.StartUpdateAsync();
         }
