@@ -4,15 +4,16 @@ namespace Gaffeine.Data
     public enum UpdaterSubStatus
     {
         // Installer updater (WindowsGameUpdater). MoveNextSubStatus steps None, Ready, UpdateStarted
-        // and Downloading to the next declared value: keep these and SetupFileReady in this order.
+        // and Downloading to the next declared value: keep these and SetupFileMoved in this order,
+        // so a finished download goes on to the installer (SetupFileReady would reset the updater).
         None = 0,
         Ready,
         UpdateStarted,
         Downloading,
-        SetupFileReady,
         SetupFileMoved,
         install,
         InstallationComplete,
+        SetupFileReady,
         UpdateComplete,
         Prepare,
         ErrorOccured,

@@ -1,6 +1,10 @@
 // Stand-in for the grid download SDK's static API: only the members the setup file downloader calls.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
 
 namespace Kamuse
 {
@@ -77,7 +81,7 @@ namespace Kamuse
 
 	/// <summary>
 	/// All calls and events are static. Events are raised for every job; handlers filter by job id
-	/// where they care.
+	/// where they care. Jobs and size checks run on their own threads and download over HTTP.
 	/// </summary>
 	public static class GridDownload
 	{
@@ -228,9 +232,22 @@ namespace Kamuse
 			}
 		}
 
+		/// <summary>
+		/// Downloads the job's files on a thread of its own: OnJobInitialized with the total size,
+		/// OnJobProgress as bytes arrive, OnJobFileCompleted per file, then OnJobCompleted; a failure
+		/// raises OnJobError instead. A file left partly downloaded is continued from its length when
+		/// the job asks (OnJobRequestResume) and SetResume forces the resume; otherwise it starts over.
+		/// </summary>
 		public static void StartJob(int job)
 		{
-			throw new NotImplementedException("Downloading a job is not implemented in this stand-in yet.");
+			Job entry;
+			lock (SyncRoot)
+			{
+				entry = GetJob(job);
+				entry.StopRequested = false;
+			}
+
+			new Thread(() => RunJob(job, entry)) { IsBackground = true }.Start();
 		}
 
 		/// <summary>
@@ -255,9 +272,140 @@ namespace Kamuse
 			}
 		}
 
+		/// <summary>
+		/// Asks the server the size of every URL added by AddFileSizeCheck, on a thread of its own,
+		/// then raises OnFileSizeCheckCompleted with their sum, or OnFileSizeCheckFailed.
+		/// </summary>
 		public static void StartFileSizeCheck()
 		{
-			throw new NotImplementedException("The file size check is not implemented in this stand-in yet.");
+			List<string> urls;
+			lock (SyncRoot)
+			{
+				urls = new List<string>(SizeCheckUrls);
+				SizeCheckUrls.Clear();
+			}
+
+			new Thread(() =>
+			{
+				long total;
+				try
+				{
+					total = urls.Sum(GetRemoteSize);
+				}
+				catch (Exception)
+				{
+					OnFileSizeCheckFailed?.Invoke();
+					return;
+				}
+
+				OnFileSizeCheckCompleted?.Invoke(total);
+			}) { IsBackground = true }.Start();
+		}
+
+		private static void RunJob(int job, Job entry)
+		{
+			var files = entry.Files.ToList();
+			try
+			{
+				var sizes = files.Select(file => file.Size >= 0 ? file.Size : GetRemoteSize(file.Url)).ToList();
+				long total = sizes.Sum();
+				var initialize = new ST_GDX_JOB_INITIALIZE { TotalSize = (ulong)total };
+				OnJobInitialized?.Invoke(job, ref initialize);
+
+				var partial = files.Where((file, i) => LocalLength(file.DownloadDir, file.FileName) is long length && length > 0 && length < sizes[i]);
+				if (entry.AskResume && partial.Any())
+				{
+					OnJobRequestResume?.Invoke(job);
+				}
+
+				long received = 0;
+				for (int i = 0; i < files.Count; i++)
+				{
+					Directory.CreateDirectory(files[i].DownloadDir);
+					var path = Path.Combine(files[i].DownloadDir, files[i].FileName);
+					long offset = LocalLength(files[i].DownloadDir, files[i].FileName) ?? 0;
+					if (offset > sizes[i] || (offset < sizes[i] && !entry.ForceResume))
+					{
+						offset = 0;
+					}
+
+					received += offset;
+					if (offset < sizes[i] && !Download(job, entry, files[i].Url, path, offset, total, ref received))
+					{
+						return;
+					}
+
+					var fileComplete = new ST_GDX_JOB_FILE_COMPLETE();
+					OnJobFileCompleted?.Invoke(job, ref fileComplete);
+				}
+
+				var complete = new ST_GDX_JOB_COMPLETE();
+				OnJobCompleted?.Invoke(job, ref complete);
+			}
+			catch (Exception e)
+			{
+				var error = new ST_GDX_JOB_ERROR
+				{
+					ErrorType = (e as WebException)?.Response is HttpWebResponse response ? (int)response.StatusCode : -1,
+					DetailInfo = e.Message
+				};
+				OnJobError?.Invoke(job, ref error);
+			}
+		}
+
+		/// <summary>
+		/// Writes the URL's bytes from <paramref name="offset"/> on into the file; false when the job
+		/// was stopped on the way (no event then: the caller of StopStop reports the stop).
+		/// </summary>
+		private static bool Download(int job, Job entry, string url, string path, long offset, long total, ref long received)
+		{
+			var request = (HttpWebRequest)WebRequest.Create(url);
+			if (offset > 0)
+			{
+				request.AddRange(offset);
+			}
+
+			using (var response = request.GetResponse())
+			using (var input = response.GetResponseStream())
+			using (var output = new FileStream(path, offset > 0 ? FileMode.Append : FileMode.Create, FileAccess.Write))
+			{
+				var buffer = new byte[16384];
+				int read;
+				while ((read = input.Read(buffer, 0, buffer.Length)) > 0)
+				{
+					if (entry.StopRequested)
+					{
+						return false;
+					}
+
+					output.Write(buffer, 0, read);
+					received += read;
+					var progress = new ST_GDX_JOB_PROGRESSEX
+					{
+						FileRecvSize = (ulong)received,
+						Percent = total == 0 ? 100 : (int)(received * 100 / total)
+					};
+					OnJobProgress?.Invoke(job, ref progress);
+				}
+			}
+
+			return true;
+		}
+
+		private static long GetRemoteSize(string url)
+		{
+			var request = (HttpWebRequest)WebRequest.Create(url);
+			request.Method = "HEAD";
+			using (var response = request.GetResponse())
+			{
+				return response.ContentLength;
+			}
+		}
+
+		private static long? LocalLength(string downloadDir, string fileName)
+		{
+			var file = new FileInfo(Path.Combine(downloadDir, fileName));
+			return file.Exists ? file.Length : (long?)null;
 		}
 
 		private static Job GetJob(int job)

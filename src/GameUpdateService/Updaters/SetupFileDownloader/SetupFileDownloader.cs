@@ -12,7 +12,7 @@ namespace GameUpdateService.Updaters.SetupFileDownloader
 {
     internal class SetupFileDownloader : SetupDownloaderBase
     {
-        CancellationTokenSource _CancellationTokenSource;
+        CancellationTokenSource _CancellationTokenSource = new CancellationTokenSource();
         private async Task<bool> GameInstallerDownloadByHttpWebRequestAsync()
         {
             try
