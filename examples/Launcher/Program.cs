@@ -39,7 +39,7 @@ namespace Launcher
                 InstallPath = Path.GetFullPath(args[2]),
                 UpdateServerAddress = args.Length > 3 ? args[3] : "127.0.0.1"
             };
-            game.ServiceRegion.RegistryRoot = args.Length > 4 ? args[4] : @"Software\GameLauncher";
+            game.ServiceRegion.RegistryRoot = args.Length > 4 ? args[4] : "Software/ExampleLauncher";
             var language = args.Length > 5 ? args[5] : "en-US";
             game.SelectedLanguage = new GameLanguage(AppLanguages.GetAllLanguages().First(x => x.Code == language));
 
@@ -90,6 +90,7 @@ namespace Launcher
         /// </summary>
         private static int RunMock(Game game)
         {
+            var dispatcher = Dispatcher.CurrentDispatcher;
             var updater = new MockUpdater(game);
             Subscribe(updater);
             var ranApp = false;
@@ -100,12 +101,12 @@ namespace Launcher
                 // acts on the shutdown after the next queued operation.
                 if (ranApp && e.SubStatus == UpdaterSubStatus.Standby)
                 {
-                    Dispatcher.CurrentDispatcher.InvokeShutdown();
-                    Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() => { }));
+                    dispatcher.InvokeShutdown();
+                    dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() => { }));
                 }
             };
-            StartInputReader(updater, Dispatcher.CurrentDispatcher);
-            Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() => updater.InstallGameAsync()));
+            StartInputReader(updater, dispatcher);
+            dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() => updater.InstallGameAsync()));
             Dispatcher.Run();
             return _ExitCode;
         }
