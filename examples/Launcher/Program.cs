@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -62,6 +63,13 @@ namespace Launcher
             {
                 updater = new US4GameUpdater(game);
             }
+
+            // What an install downloads and where: the launcher's own choices.
+            updater.AppLanguage = game.SelectedLanguage;
+            updater.DownloadPath = game.InstallPath + ".download";
+            updater.InstallingPath = game.InstallPath;
+            updater.FullDownloadUrlList = new List<string> { game.FullDownloadUrl };
+            updater.IsDeleteFilesAfterInstallation = true;
 
             Subscribe(updater);
             if (command == "check")
