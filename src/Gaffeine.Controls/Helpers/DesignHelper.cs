@@ -1,4 +1,3 @@
-using System;
 using System.Diagnostics;
 
 namespace Gaffeine.Controls.Helpers
@@ -8,39 +7,13 @@ namespace Gaffeine.Controls.Helpers
     /// </summary>
     public static class DesignHelper
     {
-        private static readonly string[] _DesignerHostNames = { "devenv", "XDesProc", "WpfSurface", "Blend" };
-
-        private static readonly Lazy<bool> _IsInDesignTime = new Lazy<bool>(DetectDesignTime);
-
         /// <summary>
-        /// True when the process is a designer host (by its process name); false otherwise.
+        /// True when the process is a designer host, which loads the controls into its own process.
         /// </summary>
         public static bool GetIsInDesignTime()
         {
-            return _IsInDesignTime.Value;
-        }
-
-        private static bool DetectDesignTime()
-        {
-            try
-            {
-                using (Process process = Process.GetCurrentProcess())
-                {
-                    foreach (string hostName in _DesignerHostNames)
-                    {
-                        if (string.Equals(process.ProcessName, hostName, StringComparison.OrdinalIgnoreCase))
-                        {
-                            return true;
-                        }
-                    }
-                }
-            }
-            catch (Exception)
-            {
-                // A process name that cannot be read counts as not in a designer.
-            }
-
-            return false;
+            var processName = Process.GetCurrentProcess().ProcessName;
+            return processName == "devenv" || processName == "XDesProc";
         }
     }
 }

@@ -47,31 +47,10 @@ namespace Gaffeine.Controls.Helpers
         /// </summary>
         public static void ConcatenateFiles(string outputFile, string[] parts)
         {
-            if (outputFile == null)
-            {
-                throw new ArgumentNullException(nameof(outputFile));
-            }
-
-            if (parts == null)
-            {
-                throw new ArgumentNullException(nameof(parts));
-            }
-
-            string directory = Path.GetDirectoryName(outputFile);
-            if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
-            {
-                Directory.CreateDirectory(directory);
-            }
-
             using (var output = new FileStream(outputFile, FileMode.Create, FileAccess.Write, FileShare.None))
             {
                 foreach (string part in parts)
                 {
-                    if (part == null)
-                    {
-                        throw new ArgumentException("A part path is null.", nameof(parts));
-                    }
-
                     using (var input = new FileStream(part, FileMode.Open, FileAccess.Read, FileShare.Read))
                     {
                         input.CopyTo(output);
