@@ -105,9 +105,10 @@ namespace Launcher
             updater.StatusChanged += (sender, e) =>
             {
                 ranApp |= e.SubStatus == UpdaterSubStatus.CompleteRunApp;
-                // An install ends in UpdateGame/Standby once the app could run. Mono's dispatcher
-                // acts on the shutdown after the next queued operation.
-                if (ranApp && e.SubStatus == UpdaterSubStatus.Standby)
+                // An install ends in UpdateGame/Standby once the app could run, a cancel in its
+                // cancel sub-status. Mono's dispatcher acts on the shutdown after the next queued operation.
+                if ((ranApp && e.SubStatus == UpdaterSubStatus.Standby)
+                    || e.SubStatus == UpdaterSubStatus.CancelCurrentAction || e.SubStatus == UpdaterSubStatus.CancelPrepareUpdate)
                 {
                     dispatcher.InvokeShutdown();
                     dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() => { }));
