@@ -14,9 +14,6 @@ namespace Gaffeine.Data.Models.Update
         /// <summary>A whole-file download chosen by a sequential update.</summary>
         Direct,
 
-        /// <summary>A delta download not marked for patching; only <see cref="Changed"/> is patched.</summary>
-        Patch,
-
         /// <summary>A delta file applied to the installed file.</summary>
         Changed,
 

@@ -27,9 +27,6 @@ namespace Gaffeine.Data.Models.Update
         US4,
 
         /// <summary>Nothing to update.</summary>
-        Skip,
-
-        /// <summary>Downloads the files found damaged or missing.</summary>
-        Recover
+        Skip
     }
 }
