@@ -50,8 +50,20 @@ namespace Launcher
             }
 
             var stream = new US4GameInfoStream(game);
-            stream.GetGameAsync(game.GameId, CancellationToken.None, UpdateInfoType.All).Wait();
-            stream.Close();
+            try
+            {
+                stream.GetGameAsync(game.GameId, CancellationToken.None, UpdateInfoType.All).Wait();
+            }
+            catch (AggregateException e)
+            {
+                Console.WriteLine($"failed: {e.GetBaseException().Message}");
+                return 1;
+            }
+            finally
+            {
+                stream.Close();
+            }
+
             Console.WriteLine($"game {game.GameId}: version {game.GlobalVersion}, repository {game.RepositoryUrl}");
 
             WindowsGameUpdater updater;
@@ -72,6 +84,12 @@ namespace Launcher
             updater.IsDeleteFilesAfterInstallation = true;
 
             Subscribe(updater);
+            // The launcher asks for the selected language's package before it checks or updates.
+            if (command == "check" || command.EndsWith("update"))
+            {
+                updater.NeedsLanguagePackageUpdateAsync();
+            }
+
             if (command == "check")
             {
                 Console.WriteLine($"check: {updater.CheckUpdateAsync().Result}");
@@ -138,6 +156,11 @@ namespace Launcher
             updater.ProgressChanged += (sender, e) => Console.WriteLine($"progress: {e.CurrentDownloadSize}/{e.DownloadTotalSize} ({updater.Progress:0}%)");
             updater.ErrorDataEvent += (sender, e) => Console.WriteLine($"error: {e.ErrorType} {e.ErrorCode} {e.ErrorDetailMsg}");
             updater.CommonEvent += (sender, e) => Console.WriteLine($"common: {e.What}");
+            updater.GameInstallCompleted += (sender, e) =>
+            {
+                Console.WriteLine($"installed: {e.GameId} at {e.InstallPath}");
+                _Done.Set();
+            };
         }
 
         private static void StartInputReader(GameUpdaterBase updater, Dispatcher dispatcher = null)
