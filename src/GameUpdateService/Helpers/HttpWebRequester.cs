@@ -203,7 +203,7 @@ namespace GameUpdateService.Helpers
                         BindIPEndPoint endPointdelegate = null;
                         endPointdelegate = (servicePoint, remoteEndPoint, retryCount) =>
                         {
-                            var sp = httpWebRequest.ServicePoint;
+                            var sp = servicePoint;
                             sp.BindIPEndPointDelegate = (BindIPEndPoint)
                                     Delegate.Remove(sp.BindIPEndPointDelegate, endPointdelegate);
                             // Records the remote endpoint for the error report; returning null
