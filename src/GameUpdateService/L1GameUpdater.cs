@@ -3,7 +3,9 @@ using Gaffeine.Data.Enums;
 using Gaffeine.Data.Models.Games;
 using GameUpdateService.Updaters;
 using GameUpdateService.Updaters.Lineage1;
+using GameUpdateService.Updaters.Lineage1.Exceptions;
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace GameUpdateService
@@ -17,6 +19,8 @@ namespace GameUpdateService
         private L1UpdateManager _UpdateManager;
         private L1UpdateProgressController _UpdateProgress;
         private L1RecoveryProgressController _RecoveryProgress;
+        private bool _IsRecovery;
+        private bool _IsCancelRequested;
 
         public L1GameUpdater(Game game) : base(game)
         {
@@ -39,6 +43,11 @@ namespace GameUpdateService
             _UpdateManager.WorkingPath = InstallPath;
         }
 
+        /// <summary>
+        /// Counts the files of the current run: the recovery's or the update's.
+        /// </summary>
+        private IL1ProgressController CurrentProgress => _IsRecovery ? _RecoveryProgress : _UpdateProgress;
+
         protected override Task<bool> NeedsUpdate()
         {
             InitializeUpdateManager();
@@ -48,6 +57,8 @@ namespace GameUpdateService
         public override async Task UpdateGameAsync()
         {
             IsPreparingWork = true;
+            _IsRecovery = false;
+            _IsCancelRequested = false;
 
             if (!await NeedsUpdate())
             {
@@ -56,8 +67,8 @@ namespace GameUpdateService
             }
 
             var configurator = new L1SubscribeConfigurator();
-            configurator.AddStateHandler(L1UpdatePhase.Downloading, CreatePhaseSubscriber(UpdaterStatus.Update, UpdaterSubStatus.Transfering));
-            configurator.AddStateHandler(L1UpdatePhase.Packing, CreatePhaseSubscriber(UpdaterStatus.Update, UpdaterSubStatus.Installing));
+            configurator.AddStateHandler(L1UpdatePhase.Downloading, CreatePhaseSubscriber(_UpdateProgress, UpdaterStatus.Update, UpdaterSubStatus.Transfering));
+            configurator.AddStateHandler(L1UpdatePhase.Packing, CreatePhaseSubscriber(_UpdateProgress, UpdaterStatus.Update, UpdaterSubStatus.Installing));
             configurator.AddStateHandler(L1UpdatePhase.Done, new L1RelaySubscriber(_ => { }, _ => { }, OnRunCompleted));
 
             // Ends when the Done state reports; canceled when the run was stopped.
@@ -67,6 +78,8 @@ namespace GameUpdateService
         public override async Task FileCheckGameAsync()
         {
             IsPreparingWork = true;
+            _IsRecovery = true;
+            _IsCancelRequested = false;
             OnStatusChanged(UpdaterStatus.FileCheck, UpdaterSubStatus.None, false);
 
             InitializeUpdateManager();
@@ -79,8 +92,8 @@ namespace GameUpdateService
 
             // A recovery run goes on to packing like a download does.
             var configurator = new L1SubscribeConfigurator();
-            configurator.AddStateHandler(L1UpdatePhase.Recovering, CreatePhaseSubscriber(UpdaterStatus.Recover, UpdaterSubStatus.Transfering));
-            configurator.AddStateHandler(L1UpdatePhase.Packing, CreatePhaseSubscriber(UpdaterStatus.Recover, UpdaterSubStatus.Installing));
+            configurator.AddStateHandler(L1UpdatePhase.Recovering, CreatePhaseSubscriber(_RecoveryProgress, UpdaterStatus.Recover, UpdaterSubStatus.Transfering));
+            configurator.AddStateHandler(L1UpdatePhase.Packing, CreatePhaseSubscriber(_RecoveryProgress, UpdaterStatus.Recover, UpdaterSubStatus.Installing));
             configurator.AddStateHandler(L1UpdatePhase.Done, new L1RelaySubscriber(_ => { }, _ => { }, OnRunCompleted));
 
             await _UpdateManager.StartAsync(InstallPath, true, configurator);
@@ -92,10 +105,32 @@ namespace GameUpdateService
             await StopUpdateManagerAsync();
         }
 
+        /// <summary>
+        /// Continues a paused run: its progress goes on from the files that remain.
+        /// </summary>
+        public override async Task ResumeCurrentActionAsync()
+        {
+            if (SubStatus != UpdaterSubStatus.Pause)
+            {
+                return;
+            }
+
+            await base.ResumeCurrentActionAsync();
+            CurrentProgress.IsContinuous = true;
+            await (_IsRecovery ? FileCheckGameAsync() : UpdateGameAsync());
+        }
+
         public override async Task CancelCurrentActionAsync()
         {
+            _IsCancelRequested = true;
             await base.CancelCurrentActionAsync();
             await StopUpdateManagerAsync();
+
+            // A paused run has already ended, so no run reports this cancel.
+            if (SubStatus == UpdaterSubStatus.Canceling)
+            {
+                OnRunCompleted(new L1UpdateResult(L1ResultState.Canceled, Enumerable.Empty<L1UpdateException>()));
+            }
         }
 
         /// <summary>
@@ -113,24 +148,36 @@ namespace GameUpdateService
         }
 
         /// <summary>
-        /// A phase's start raises its status, its progress sets Progress; its result reaches
-        /// OnRunCompleted through the Done state.
+        /// A phase's start raises its status; each file it finishes moves the run's progress on,
+        /// counted in the controller's files. Its result reaches OnRunCompleted through the Done state.
         /// </summary>
-        private L1RelaySubscriber CreatePhaseSubscriber(UpdaterStatus status, UpdaterSubStatus subStatus)
+        private L1RelaySubscriber CreatePhaseSubscriber(IL1ProgressController progress, UpdaterStatus status, UpdaterSubStatus subStatus)
         {
             return new L1RelaySubscriber(
                 started =>
                 {
                     IsPreparingWork = false;
-                    Progress = 0;
                     OnStatusChanged(status, subStatus, true);
                 },
-                reporter => Progress = (float)reporter.Percent,
+                reporter =>
+                {
+                    progress.MoveNext();
+                    DownloadTotalSize = progress.UpdateCount;
+                    Progress = progress.ProgressPercent;
+                    CurrentDownloadSize = progress.ProgressCount;
+                },
                 _ => { });
         }
 
         private void OnRunCompleted(L1UpdateResult result)
         {
+            // A paused run keeps its counts for the resume; any other end lets the next run count
+            // afresh.
+            if (result.State != L1ResultState.Canceled || _IsCancelRequested)
+            {
+                CurrentProgress.Reset();
+            }
+
             switch (result.State)
             {
                 case L1ResultState.Completed:
@@ -138,11 +185,11 @@ namespace GameUpdateService
                     TransitionFinishState();
                     break;
 
-                // Stop covers both pause and cancel; the sub-status at the moment of stopping
-                // decides which one is reported.
+                // Stop covers both pause and cancel; a phase may start while the run stops, so the
+                // cancel request, not the sub-status, decides which one is reported.
                 case L1ResultState.Canceled:
                     IsPreparingWork = false;
-                    OnStatusChanged(Status, SubStatus == UpdaterSubStatus.Canceling ? UpdaterSubStatus.Cancel : UpdaterSubStatus.Pause, false);
+                    OnStatusChanged(Status, _IsCancelRequested ? UpdaterSubStatus.Cancel : UpdaterSubStatus.Pause, false);
                     break;
 
                 default:

@@ -75,8 +75,8 @@ namespace GameUpdateService.Tests
             Assert.Empty(Directory.GetFiles(Path.Combine(_GamePath, "patch"), "*", SearchOption.AllDirectories));
             Assert.Equal(2, File.ReadAllLines(Path.Combine(_GamePath, "packed.txt")).Length);
             Assert.Equal(new[] { "Update/Transfering", "Update/Installing", "Update/InstallationComplete", "completed/None" }, _Statuses);
-            // Each phase counts its two files up to 100%; completion resets Progress.
-            Assert.Equal(new float[] { 50, 100, 0, 50, 100, 0 }, _Progress);
+            // The run counts its two downloads and two packings up to 100%; completion resets Progress.
+            Assert.Equal(new float[] { 25, 50, 75, 100, 0 }, _Progress);
         }
 
         [Fact]
@@ -110,6 +110,53 @@ namespace GameUpdateService.Tests
             Assert.False(File.Exists(Path.Combine(_GamePath, "a.bin")));
             Assert.False(File.Exists(Path.Combine(_GamePath, "packed.txt")));
             Assert.Equal("None/Cancel", _Statuses.Last());
+        }
+
+        [Fact]
+        public async Task ResumeGoesOnWithAPausedUpdateFromTheFilesThatRemain()
+        {
+            WriteFile("patch/a.bin", "a");
+            WriteFile("patch/b.bin", "b");
+            WriteFile("patch/c.bin", "c");
+            var counts = new List<string>();
+            Task pause = null;
+            _Updater.ProgressChanged += (sender, e) =>
+            {
+                counts.Add($"{e.CurrentDownloadSize}/{e.DownloadTotalSize}");
+                if (pause == null) pause = _Updater.PauseCurrentActionAsync();
+            };
+
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => Bounded(_Updater.UpdateGameAsync()));
+            await Bounded(pause);
+            Assert.Equal("Update/Pause", _Statuses.Last());
+            // Past the controller's refresh interval, the resume counts again what remains.
+            await Task.Delay(L1UpdateProgressController.RefreshInterval + 100);
+
+            await Bounded(_Updater.ResumeCurrentActionAsync());
+
+            Assert.Equal(new[] { "a", "b", "c" }, new[] { "a.bin", "b.bin", "c.bin" }.Select(ReadFile));
+            Assert.Equal(3, File.ReadAllLines(Path.Combine(_GamePath, "packed.txt")).Length);
+            Assert.Equal(new[] { "0/6", "1/6", "2/6", "3/6", "4/6", "5/6", "6/6" }, counts);
+            Assert.Equal("completed/None", _Statuses.Last());
+        }
+
+        [Fact]
+        public async Task CancelOfAPausedRunReportsCancel()
+        {
+            WriteFile("backup/L1.exe", "good exe");
+            Task pause = null;
+            _Updater.StatusChanged += (sender, e) =>
+            {
+                if (e.SubStatus == UpdaterSubStatus.Transfering && pause == null) pause = _Updater.PauseCurrentActionAsync();
+            };
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => Bounded(_Updater.FileCheckGameAsync()));
+            await Bounded(pause);
+            Assert.Equal("Recover/Pause", _Statuses.Last());
+
+            await Bounded(_Updater.CancelCurrentActionAsync());
+
+            Assert.Equal(new[] { "None/Canceling", "None/Cancel" }, _Statuses.Skip(_Statuses.Count - 2));
+            Assert.False(File.Exists(Path.Combine(_GamePath, "L1.exe")));
         }
 
         [Fact]

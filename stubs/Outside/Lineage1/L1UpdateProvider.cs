@@ -117,12 +117,16 @@ namespace PRIRAVIO.Lineage1
 			}
 		}
 
+		/// <summary>
+		/// Every file waiting in patch still has to be packed, downloaded or not.
+		/// </summary>
 		public UpdateOverview GetUpdateOverview()
 		{
+			var downloadCount = GetDownloadItems().Count;
 			return new UpdateOverview
 			{
-				DownloadFileCount = GetDownloadItems().Count,
-				PackingFileCount = GetPackingItems().Count
+				DownloadFileCount = downloadCount,
+				PackingFileCount = downloadCount + GetPackingItems().Count
 			};
 		}
 
