@@ -1,6 +1,8 @@
 namespace Gaffeine.Data
 {
-    /// <summary>What a CommonEventArgs reports.</summary>
+    /// <summary>
+    /// What a CommonEventArgs reports.
+    /// </summary>
     public enum CommonParameterType
     {
         CanStartGame,

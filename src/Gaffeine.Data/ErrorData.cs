@@ -3,7 +3,9 @@ using Gaffeine.Data.Models.Update;
 
 namespace Gaffeine.Data
 {
-    /// <summary>An error raised by an updater; ErrorType is the error's name, Type its kind.</summary>
+    /// <summary>
+    /// An error raised by an updater; ErrorType is the error's name, Type its kind.
+    /// </summary>
     public class ErrorData : EventArgs
     {
         public ErrorType Type { get; set; }

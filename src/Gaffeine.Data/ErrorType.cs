@@ -1,6 +1,8 @@
 namespace Gaffeine.Data
 {
-    /// <summary>Where an error reported through ErrorData comes from.</summary>
+    /// <summary>
+    /// Where an error reported through ErrorData comes from.
+    /// </summary>
     public enum ErrorType
     {
         Normal = 0,

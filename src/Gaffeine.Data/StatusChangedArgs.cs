@@ -3,7 +3,9 @@ using System.Collections.Generic;
 
 namespace Gaffeine.Data
 {
-    /// <summary>An updater's status change, with the status before it and the update's values.</summary>
+    /// <summary>
+    /// An updater's status change, with the status before it and the update's values.
+    /// </summary>
     public class StatusChangedArgs : EventArgs
     {
         public string ActivityId { get; set; }

@@ -2,7 +2,9 @@ using System;
 
 namespace Gaffeine.Data
 {
-    /// <summary>An updater's download progress at a given status.</summary>
+    /// <summary>
+    /// An updater's download progress at a given status.
+    /// </summary>
     public class UpdaterProgressArgs : EventArgs
     {
         public UpdaterProgressArgs(UpdaterStatus status, UpdaterSubStatus subStatus, double currentDownloadSize, double downloadTotalSize)

@@ -1,6 +1,8 @@
 namespace Gaffeine.Data
 {
-    /// <summary>An updater's main status; each updater uses its own set of names (case matters).</summary>
+    /// <summary>
+    /// An updater's main status; each updater uses its own set of names (case matters).
+    /// </summary>
     public enum UpdaterStatus
     {
         None = 0,

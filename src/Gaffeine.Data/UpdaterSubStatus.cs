@@ -1,6 +1,8 @@
 namespace Gaffeine.Data
 {
-    /// <summary>An updater's step within its status; each updater uses its own set of names.</summary>
+    /// <summary>
+    /// An updater's step within its status; each updater uses its own set of names.
+    /// </summary>
     public enum UpdaterSubStatus
     {
         // Installer updater (WindowsGameUpdater). MoveNextSubStatus steps None, Ready, UpdateStarted

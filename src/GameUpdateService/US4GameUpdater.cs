@@ -1,7 +1,7 @@
 using Gaffeine.Controls.Helpers;
 using Gaffeine.Data;
-using Gaffeine.Data.Models.Games;
 using Gaffeine.Data.Models;
+using Gaffeine.Data.Models.Games;
 using Gaffeine.Data.Models.Update;
 using GameUpdateService.Helpers;
 using GameUpdateService.Updaters;
@@ -12,8 +12,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using FileInfo = System.IO.FileInfo;
 using System.Threading.Tasks;
+using FileInfo = System.IO.FileInfo;
 
 namespace GameUpdateService
 {
@@ -430,8 +430,8 @@ namespace GameUpdateService
             if (_RemoteGlobalVersion != _LocalGlobalVersion)
                 needsUpdate = true;
 
-            // Level progress only counts when the patch attribute "use" is "on"; a missing map
-            // entry or key compares null against "on" and skips this check.
+            // Level progress only counts when the level update attribute "use" is "on"; a missing
+            // map entry or key compares null against "on" and skips this check.
             if (Game.MapAttribute[GameInfoKind.LevelUpdateInfo]?.FirstOrDefault(x => x.Key == "use").Value == "on")
             {
                 // A negative local level is never treated as needing level updates.

@@ -26,16 +26,24 @@ namespace NCLog
         /// </summary>
         public static Logger Instance => _Instance.Value;
 
-        /// <summary>Writes a DEBUG line.</summary>
+        /// <summary>
+        /// Writes a DEBUG line.
+        /// </summary>
         public void Debug(string message) => Write("DEBUG", message);
 
-        /// <summary>Writes an INFO line.</summary>
+        /// <summary>
+        /// Writes an INFO line.
+        /// </summary>
         public void Info(string message) => Write("INFO", message);
 
-        /// <summary>Writes an ERROR line.</summary>
+        /// <summary>
+        /// Writes an ERROR line.
+        /// </summary>
         public void Error(string message) => Write("ERROR", message);
 
-        /// <summary>Writes an ERROR line with the exception and its stack trace.</summary>
+        /// <summary>
+        /// Writes an ERROR line with the exception and its stack trace.
+        /// </summary>
         public void Error(Exception exception) => Write("ERROR", exception?.ToString());
 
         /// <summary>

@@ -10,15 +10,6 @@ namespace UpdateServerToWelvelioLauncher
 	[global::System.Serializable, ProtoContract(Name="GameInfoLanguageAcknowledgement")]
 	public  class GameInfoLanguageAcknowledgement : IExtensible
 	{
-		private string _GameId = "";
-
-		[ProtoMember(1, IsRequired = false, Name = "GameId", DataFormat = DataFormat.Default), DefaultValue("")]
-		public string GameId
-		{
-			get { return this._GameId; }
-			set { this._GameId = value; }
-		}
-
 		private string _GameLanguageArgument = "";
 
 		[ProtoMember(2, IsRequired = false, Name = "GameLanguageArgument", DataFormat = DataFormat.Default), DefaultValue("")]

@@ -10,15 +10,6 @@ namespace UpdateServerToWelvelioLauncher
 	[global::System.Serializable, ProtoContract(Name="GameInfoLevelUpdateAcknowledgement")]
 	public  class GameInfoLevelUpdateAcknowledgement : IExtensible
 	{
-		private string _GameId = "";
-
-		[ProtoMember(1, IsRequired = false, Name = "GameId", DataFormat = DataFormat.Default), DefaultValue("")]
-		public string GameId
-		{
-			get { return this._GameId; }
-			set { this._GameId = value; }
-		}
-
 		private string _GameLevelUpdate = "";
 
 		[ProtoMember(2, IsRequired = false, Name = "GameLevelUpdate", DataFormat = DataFormat.Default), DefaultValue("")]

@@ -10,15 +10,6 @@ namespace UpdateServerToWelvelioLauncher
 	[global::System.Serializable, ProtoContract(Name="ServiceInfoDisplayAcknowledgement")]
 	public  class ServiceInfoDisplayAcknowledgement : IExtensible
 	{
-		private string _GameId = "";
-
-		[ProtoMember(1, IsRequired = false, Name = "GameId", DataFormat = DataFormat.Default), DefaultValue("")]
-		public string GameId
-		{
-			get { return this._GameId; }
-			set { this._GameId = value; }
-		}
-
 		private string _FullDownloadSize = "";
 
 		[ProtoMember(2, IsRequired = false, Name = "FullDownloadSize", DataFormat = DataFormat.Default), DefaultValue("")]

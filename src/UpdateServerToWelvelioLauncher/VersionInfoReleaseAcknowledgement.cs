@@ -10,15 +10,6 @@ namespace UpdateServerToWelvelioLauncher
 	[global::System.Serializable, ProtoContract(Name="VersionInfoReleaseAcknowledgement")]
 	public  class VersionInfoReleaseAcknowledgement : IExtensible
 	{
-		private string _GameId = "";
-
-		[ProtoMember(1, IsRequired = false, Name = "GameId", DataFormat = DataFormat.Default), DefaultValue("")]
-		public string GameId
-		{
-			get { return this._GameId; }
-			set { this._GameId = value; }
-		}
-
 		private uint _DirectUpdateThreshold = default(uint);
 
 		[ProtoMember(2, IsRequired = false, Name = "DirectUpdateThreshold", DataFormat = DataFormat.TwosComplement)]

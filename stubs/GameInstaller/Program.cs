@@ -7,11 +7,12 @@ namespace GameInstaller
 {
     /// <summary>
     /// Arguments, in the NSIS form Game.InstallArgs fills in (for example
-    /// "/S /GAMEID={{game_id}} /ROOT=Software\Company /D={{location}}"):
-    /// /GAMEID= the game's id, /ROOT= the registry root it is registered under, and last /D= the
-    /// install folder, which takes the rest of the line so it may hold spaces. Other switches are
-    /// ignored. Creates the folder and writes its path as the string value InstallPath of the
-    /// current user's key "&lt;root&gt;\&lt;game id&gt;"; exit code 0, or 1 when an argument is missing.
+    /// "/S /GAMEID={{game_id}} /ROOT=Software/Company /D={{location}}"):
+    /// /GAMEID= the game's id, /ROOT= the registry root it is registered under, written with '/'
+    /// (Mono reads '\' in process arguments as an escape), and last /D= the install folder, which
+    /// takes the rest of the line so it may hold spaces. Other switches are ignored. Creates the
+    /// folder and writes its path as the string value InstallPath of the current user's key
+    /// "&lt;root&gt;\&lt;game id&gt;"; exit code 0, or 1 when an argument is missing.
     /// </summary>
     internal static class Program
     {

@@ -33,7 +33,9 @@ namespace UpdateServer
     {
         #region Variable
 
-        /// <summary>The port US4GameInfoStream connects to.</summary>
+        /// <summary>
+        /// The port US4GameInfoStream connects to.
+        /// </summary>
         public const int Port = 27500;
 
         private const string SettingsExtension = ".ini";
@@ -42,7 +44,7 @@ namespace UpdateServer
         private const string GameIdKey = "GameId";
 
         // Each request command's message and the reply of the same number.
-        private static readonly Dictionary<WelvelioLuacherToUpdateServerCommands, Type[]> Messages = new Dictionary<WelvelioLuacherToUpdateServerCommands, Type[]>
+        private static readonly Dictionary<WelvelioLuacherToUpdateServerCommands, Type[]> _Messages = new Dictionary<WelvelioLuacherToUpdateServerCommands, Type[]>
         {
             { WelvelioLuacherToUpdateServerCommands.CompanyInfoRequest, new[] { typeof(CompanyInfoRequest), typeof(CompanyInfoAcknowledgement) } },
             { WelvelioLuacherToUpdateServerCommands.ServiceInfoGameListRequest, new[] { typeof(ServiceInfoGameListRequest), typeof(ServiceInfoGameListAcknowledgement) } },
@@ -68,7 +70,6 @@ namespace UpdateServer
         {
             _DataFolder = Path.GetFullPath(dataFolder);
             _Listener = new TcpListener(Dns.GetHostAddresses(host).First(), Port);
-            _Listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
         }
 
         public void Start()
@@ -162,7 +163,7 @@ namespace UpdateServer
         private byte[] Answer(ushort command, byte[] body)
         {
             Type[] types;
-            if (!Messages.TryGetValue((WelvelioLuacherToUpdateServerCommands)command, out types))
+            if (!_Messages.TryGetValue((WelvelioLuacherToUpdateServerCommands)command, out types))
             {
                 // Unknown command: an empty reply of the same number, so the sender is not left waiting.
                 return Frame(command, new byte[0]);
@@ -188,9 +189,10 @@ namespace UpdateServer
                     property.SetValue(reply, Convert.ChangeType(value, property.PropertyType, CultureInfo.InvariantCulture));
                 }
             }
-            if (gameId != null)
+            var forward = reply as VersionInfoForwardAcknowledgement;
+            if (forward != null)
             {
-                types[1].GetProperty(GameIdKey)?.SetValue(reply, gameId);
+                forward.GameId = gameId;
             }
 
             string installerArgs;
@@ -221,11 +223,13 @@ namespace UpdateServer
 
         #region Settings
 
-        /// <summary>The game's settings; none when the game has no file.</summary>
+        /// <summary>
+        /// The game's settings; none when the game has no file.
+        /// </summary>
         private Dictionary<string, string> ReadSettings(string gameId)
         {
             var path = Path.Combine(_DataFolder, gameId + SettingsExtension);
-            if (gameId.Length == 0 || Path.GetFileName(gameId) != gameId || !File.Exists(path))
+            if (!File.Exists(path))
             {
                 return new Dictionary<string, string>();
             }

@@ -113,7 +113,9 @@ namespace GameUpdateService.Tests
             }
         }
 
-        /// <summary>The language package map as the game information gives it, with <paramref name="selected"/> chosen.</summary>
+        /// <summary>
+        /// The language package map as the game information gives it, with <paramref name="selected"/> chosen.
+        /// </summary>
         private static Gaffeine.Data.Models.Games.Game WithLanguages(Gaffeine.Data.Models.Games.Game game, string selected)
         {
             game.MapInfo[GameInfoKind.LanguagePakInfo] = new[] { "ko-KR", "en-US", "zh-CN" }

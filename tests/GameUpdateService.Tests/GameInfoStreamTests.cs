@@ -42,6 +42,8 @@ namespace GameUpdateService.Tests
                 "CompanyName=Info Company",
                 "GlobalVersion=3",
                 "ForwardVersion=4",
+                "AutoExeFlag=1",
+                "AutoExitFlag=2",
                 "RepositoryServerAddress=127.0.0.1:27581",
                 "GameLanguageArgument=<game_language_argument use_only=\"off\" format=\"-lang:{0}\"><en-US>english</en-US></game_language_argument>"
                     + "<game_region_argument format=\"-region:{0}\"/><region name=\"Korea\" value=\"KR\" appid=\"A1\"/>",
@@ -60,6 +62,8 @@ namespace GameUpdateService.Tests
             Assert.Equal(4u, game.VersionInfoForward.ForwardVersion);
             Assert.Equal("127.0.0.1:27581", game.RepositoryUrl);
             Assert.Equal("Info Company", game.CompanyName);
+            Assert.Equal(1, game.AutoExeFlag);
+            Assert.Equal(2, game.AutoExitFlag);
             Assert.Equal("/S /D=\"{{location}}\"", game.InstallArgs);
             Assert.Equal("english", game.Languages.Single(x => x.Code == "en-US").AlternativeCode);
             Assert.Equal(GameRegionCode.Korea, game.GameRegions.Single(x => x.ClassicRegionCode == "KR").Code);
@@ -95,7 +99,9 @@ namespace GameUpdateService.Tests
             Assert.Equal("repo:1", game.RepositoryUrl);
         }
 
-        /// <summary>Loads the game and closes the stream, whose request loop would otherwise go on draining the shared list.</summary>
+        /// <summary>
+        /// Loads the game and closes the stream, whose request loop would otherwise go on draining the shared list.
+        /// </summary>
         private static void Load(US4GameInfoStream stream, string gameId)
         {
             try
@@ -112,7 +118,9 @@ namespace GameUpdateService.Tests
             }
         }
 
-        /// <summary>Starts a server on the fixed port 27500, waiting while another test run holds it.</summary>
+        /// <summary>
+        /// Starts a server on the fixed port 27500, waiting while another test run holds it.
+        /// </summary>
         private static T Listen<T>(Func<T> create, Action<T> start) where T : IDisposable
         {
             for (int attempt = 0; ; attempt++)
@@ -131,7 +139,9 @@ namespace GameUpdateService.Tests
             }
         }
 
-        /// <summary>Replies to each request with (checksum word, reply or null for an empty body) for its command.</summary>
+        /// <summary>
+        /// Replies to each request with (checksum word, reply or null for an empty body) for its command.
+        /// </summary>
         private class FakeInfoServer : IDisposable
         {
             private readonly TcpListener _Listener = new TcpListener(IPAddress.Loopback, InfoServer.Port);

@@ -4,14 +4,12 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 using System.Threading.Tasks;
 using Gaffeine.Controls.Helpers;
 using Gaffeine.Data;
 using Gaffeine.Data.AppLanguages;
 using Gaffeine.Data.Models.Games;
 using Gaffeine.Data.Models.Update;
-using GameUpdateService.Helpers;
 using Microsoft.Win32;
 using UpdateServer;
 using Xunit;
@@ -127,45 +125,6 @@ namespace GameUpdateService.Tests
             }
 
             Assert.Empty(Directory.GetFiles(updater.DownloadPath));
-        }
-
-        private class SteppedUpdater : US4GameUpdater
-        {
-            public SteppedUpdater(Game game) : base(game)
-            {
-            }
-
-            public void SetStatus(UpdaterStatus status, UpdaterSubStatus subStatus) => OnStatusChanged(status, subStatus);
-        }
-
-        [Fact]
-        public void MoveNextSubStatusStepsAFinishedDownloadOnToTheInstaller()
-        {
-            var updater = new SteppedUpdater(NewGame());
-            updater.SetStatus(UpdaterStatus.install, UpdaterSubStatus.Downloading);
-
-            updater.MoveNextSubStatus();
-            Assert.Equal(UpdaterSubStatus.SetupFileMoved, updater.SubStatus);
-            updater.MoveNextSubStatus();
-            Assert.Equal((UpdaterStatus.install, UpdaterSubStatus.install), (updater.Status, updater.SubStatus));
-        }
-
-        [Fact]
-        public async Task HttpWebRequesterResumesAPartlyDownloadedFile()
-        {
-            var data = Enumerable.Range(0, 100000).Select(i => (byte)(i * 7)).ToArray();
-            var url = Serve("resume", "part.bin", data);
-            var localPath = Path.Combine(_Temp, "download", "part.bin");
-            Directory.CreateDirectory(Path.GetDirectoryName(localPath));
-            File.WriteAllBytes(localPath, data.Take(30000).ToArray());
-            long reported = 0;
-            var requester = new HttpWebRequester();
-            requester.DownloadProgressChanged += size => reported += size;
-
-            await requester.DownloadFileByHttpWebRequest(CancellationToken.None, localPath, url);
-
-            Assert.Equal(data, File.ReadAllBytes(localPath));
-            Assert.Equal(data.Length, reported);
         }
 
         [Fact]

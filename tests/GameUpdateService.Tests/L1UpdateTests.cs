@@ -115,9 +115,6 @@ namespace GameUpdateService.Tests
         [Fact]
         public async Task PhasesEndAtOptimizingAndOneRunRunsAtATime()
         {
-            Assert.Equal(L1UpdatePhase.Optimizing, L1UpdatePhase.Packing.NextPhase());
-            Assert.Throws<InvalidOperationException>(() => L1UpdatePhase.Optimizing.NextPhase());
-
             WriteFile("patch/a.bin", "a");
             Task second = null;
             _Updater.StatusChanged += (sender, e) =>

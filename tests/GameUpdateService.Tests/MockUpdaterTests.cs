@@ -83,7 +83,9 @@ namespace GameUpdateService.Tests
                 get { lock (_Statuses) return _Statuses.ToList(); }
             }
 
-            /// <summary>Starts <paramref name="work"/> on the UI thread, as the launcher's commands do.</summary>
+            /// <summary>
+            /// Starts <paramref name="work"/> on the UI thread, as the launcher's commands do.
+            /// </summary>
             public void Run(Func<MockUpdater, Task> work) =>
                 _Dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() => work(Updater)));
 

@@ -17,7 +17,9 @@ using Xunit;
 
 namespace GameUpdateService.Tests
 {
-    /// <summary>A file of a repository version.</summary>
+    /// <summary>
+    /// A file of a repository version.
+    /// </summary>
     internal sealed class RepoFile
     {
         public RepoFile(string name, string content, int level = 1)
@@ -38,16 +40,24 @@ namespace GameUpdateService.Tests
 
         public int Level { get; }
 
-        /// <summary>The content a delta patches from (HalfOfGarlic entry); null for a whole file.</summary>
+        /// <summary>
+        /// The content a delta patches from (HalfOfGarlic entry); null for a whole file.
+        /// </summary>
         public string DeltaFrom { get; set; }
 
-        /// <summary>What the delta gives, when it is stale; the file's own content otherwise.</summary>
+        /// <summary>
+        /// What the delta gives, when it is stale; the file's own content otherwise.
+        /// </summary>
         public string DeltaTo { get; set; }
 
-        /// <summary>The PatchFileInfo UpdateType of a whole file.</summary>
+        /// <summary>
+        /// The PatchFileInfo UpdateType of a whole file.
+        /// </summary>
         public string Type { get; set; } = "Plain";
 
-        /// <summary>The number of parts the compressed file is split into.</summary>
+        /// <summary>
+        /// The number of parts the compressed file is split into.
+        /// </summary>
         public int Parts { get; set; } = 1;
     }
 
@@ -96,7 +106,9 @@ namespace GameUpdateService.Tests
             InstallPath = InstallPath
         };
 
-        /// <summary>Writes version <paramref name="version"/>: its files and both maps, LZMA-compressed.</summary>
+        /// <summary>
+        /// Writes version <paramref name="version"/>: its files and both maps, LZMA-compressed.
+        /// </summary>
         public void AddVersion(int version, params RepoFile[] files)
         {
             var patch = PatchFolder(version);
@@ -203,7 +215,9 @@ namespace GameUpdateService.Tests
             }
         }
 
-        /// <summary>Writes <paramref name="data"/> LZMA-compressed to <paramref name="path"/>; returns the compressed bytes.</summary>
+        /// <summary>
+        /// Writes <paramref name="data"/> LZMA-compressed to <paramref name="path"/>; returns the compressed bytes.
+        /// </summary>
         private byte[] Compress(byte[] data, string path)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(path));

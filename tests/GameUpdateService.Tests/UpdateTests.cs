@@ -116,8 +116,14 @@ namespace GameUpdateService.Tests
                 };
                 var updater = new US4GameUpdater(game);
                 var playable = new List<bool[]>();
+                var indicatorShown = false;
                 updater.CommonEvent += (s, e) =>
                 {
+                    if (e.What == CommonParameterType.UsingLevelUpdaterPercentage)
+                    {
+                        indicatorShown = updater.ShowProgressIndicator;
+                    }
+
                     if (e.What == CommonParameterType.UpdaterSubStatus)
                     {
                         playable.Add(new[] { updater.CanStartGame, File.Exists(repo.Installed("Bin\\Game.dll")), File.Exists(repo.Installed("Data\\Big.pak")) });
@@ -127,6 +133,7 @@ namespace GameUpdateService.Tests
                 TestRepository.Run(updater, updater.UpdateGameAsync);
 
                 // Playable once level 1 is in, before level 2 arrives.
+                Assert.True(indicatorShown);
                 Assert.Equal(new[] { true, true, false }, playable.First());
                 Assert.Equal("level two", File.ReadAllText(repo.Installed("Data\\Big.pak")));
                 Assert.Equal("2", repo.VersionInfo("LocalLevel"));

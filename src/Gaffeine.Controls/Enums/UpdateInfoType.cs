@@ -1,6 +1,8 @@
 namespace Gaffeine.Controls.Enums
 {
-    /// <summary>Which game information to ask the update server for.</summary>
+    /// <summary>
+    /// Which game information to ask the update server for.
+    /// </summary>
     public enum UpdateInfoType
     {
         All = 0

@@ -1,6 +1,8 @@
 namespace Gaffeine.Data.AppLanguages
 {
-    /// <summary>A language: its code (for example "en-US") and its Windows locale id.</summary>
+    /// <summary>
+    /// A language: its code (for example "en-US") and its Windows locale id.
+    /// </summary>
     public class AppLanguage
     {
         public AppLanguage(string code, AppLanguages.LCID lcid)

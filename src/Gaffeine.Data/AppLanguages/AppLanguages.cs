@@ -2,12 +2,16 @@ using System.Collections.Generic;
 
 namespace Gaffeine.Data.AppLanguages
 {
-    /// <summary>The languages the launcher knows, with their Windows locale ids.</summary>
+    /// <summary>
+    /// The languages the launcher knows, with their Windows locale ids.
+    /// </summary>
     public static class AppLanguages
     {
         // Installer arguments get ToString(), the member name (for example "ko_KR"), for both
         // {{lang_id}} and {{lang}}; (int) gives the numeric id.
-        /// <summary>Windows locale ids (LCID); the value is the decimal id.</summary>
+        /// <summary>
+        /// Windows locale ids (LCID); the value is the decimal id.
+        /// </summary>
         public enum LCID
         {
             ko_KR = 1042,
@@ -23,7 +27,7 @@ namespace Gaffeine.Data.AppLanguages
             th_TH = 1054
         }
 
-        private static readonly AppLanguage[] Languages =
+        private static readonly AppLanguage[] _Languages =
         {
             new AppLanguage("ko-KR", LCID.ko_KR),
             new AppLanguage("en-US", LCID.en_US),
@@ -40,7 +44,7 @@ namespace Gaffeine.Data.AppLanguages
 
         public static IEnumerable<AppLanguage> GetAllLanguages()
         {
-            return Languages;
+            return _Languages;
         }
     }
 }

@@ -1,6 +1,8 @@
 namespace Gaffeine.Data.AppLanguages
 {
-    /// <summary>A language a game offers, with the code the game itself uses for it.</summary>
+    /// <summary>
+    /// A language a game offers, with the code the game itself uses for it.
+    /// </summary>
     public class GameLanguage : AppLanguage
     {
         public GameLanguage(AppLanguage language)

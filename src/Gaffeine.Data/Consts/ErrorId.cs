@@ -1,6 +1,8 @@
 namespace Gaffeine.Data.Consts
 {
-    /// <summary>Launcher error ids; the name is the error's name and the value its code.</summary>
+    /// <summary>
+    /// Launcher error ids; the name is the error's name and the value its code.
+    /// </summary>
     public enum ErrorId
     {
         RegistryInvalidAccessException = 1

@@ -2,7 +2,9 @@ using Gaffeine.Data.Models.Update;
 
 namespace Gaffeine.Data.Consts
 {
-    /// <summary>Maps Win32 error codes to update error codes.</summary>
+    /// <summary>
+    /// Maps Win32 error codes to update error codes.
+    /// </summary>
     public static class Win32ErrorConverter
     {
         private const int ErrorHandleDiskFull = 39;
@@ -10,7 +12,9 @@ namespace Gaffeine.Data.Consts
         private const int ErrorCrc = 23;
         private const int ErrorFileCorrupt = 1392;
 
-        /// <summary>Sets result to the update error code of win32Error; leaves it unchanged for any other code.</summary>
+        /// <summary>
+        /// Sets result to the update error code of win32Error; leaves it unchanged for any other code.
+        /// </summary>
         public static void ConvertWin32ErrorToUpdateError(int win32Error, ref int result)
         {
             switch (win32Error)

@@ -4,17 +4,16 @@ using System.Reflection;
 
 namespace Gaffeine.Data.Enums
 {
-    /// <summary>Helpers for enums whose members carry a [Description].</summary>
+    /// <summary>
+    /// Helpers for enums whose members carry a [Description].
+    /// </summary>
     public static class EnumExtensions
     {
-        /// <summary>The member of T whose [Description] equals description, else default(T).</summary>
+        /// <summary>
+        /// The member of T whose [Description] equals description, else default(T).
+        /// </summary>
         public static T GetValueFromDescription<T>(this string description) where T : struct
         {
-            if (description == null || !typeof(T).IsEnum)
-            {
-                return default(T);
-            }
-
             foreach (var field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Static))
             {
                 var attribute = (DescriptionAttribute)Attribute.GetCustomAttribute(field, typeof(DescriptionAttribute));

@@ -2,7 +2,9 @@ using System;
 
 namespace Gaffeine.Data.Enums
 {
-    /// <summary>What the update server allows for a game; the values are the server's bits.</summary>
+    /// <summary>
+    /// What the update server allows for a game; the values are the server's bits.
+    /// </summary>
     [Flags]
     public enum ExeEnableFlags
     {

@@ -2,7 +2,9 @@ using System.ComponentModel;
 
 namespace Gaffeine.Data.Enums
 {
-    /// <summary>A game's region; the description is the lower-case region name the server sends.</summary>
+    /// <summary>
+    /// A game's region; the description is the lower-case region name the server sends.
+    /// </summary>
     public enum GameRegionCode
     {
         None = 0,

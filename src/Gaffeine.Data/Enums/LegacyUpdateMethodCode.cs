@@ -1,6 +1,8 @@
 namespace Gaffeine.Data.Enums
 {
-    /// <summary>The update server's numeric update method code.</summary>
+    /// <summary>
+    /// The update server's numeric update method code.
+    /// </summary>
     public enum LegacyUpdateMethodCode
     {
         None = 0,

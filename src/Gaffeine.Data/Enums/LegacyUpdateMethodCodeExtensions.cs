@@ -1,6 +1,8 @@
 namespace Gaffeine.Data.Enums
 {
-    /// <summary>Maps the server's update method code to an UpdateMethod.</summary>
+    /// <summary>
+    /// Maps the server's update method code to an UpdateMethod.
+    /// </summary>
     public static class LegacyUpdateMethodCodeExtensions
     {
         public static UpdateMethod ToUpdateMethod(this LegacyUpdateMethodCode code)

@@ -1,6 +1,8 @@
 namespace Gaffeine.Data.Enums
 {
-    /// <summary>How a game is kept up to date.</summary>
+    /// <summary>
+    /// How a game is kept up to date.
+    /// </summary>
     public enum UpdateMethod
     {
         None = 0,

@@ -1,6 +1,8 @@
 namespace Gaffeine.Data.Models
 {
-    /// <summary>What a delete entry names.</summary>
+    /// <summary>
+    /// What a delete entry names.
+    /// </summary>
     public enum DeleteInfoType
     {
         File,
@@ -8,7 +10,9 @@ namespace Gaffeine.Data.Models
         Url
     }
 
-    /// <summary>A file, folder or url the server asks the launcher to delete.</summary>
+    /// <summary>
+    /// A file, folder or url the server asks the launcher to delete.
+    /// </summary>
     public class DeleteInfo
     {
         public DeleteInfoType DeleteInfoType { get; set; }

@@ -6,7 +6,9 @@ using Gaffeine.Data.Models.NPData;
 
 namespace Gaffeine.Data.Models
 {
-    /// <summary>A game's information from the update server, filled in place as its replies arrive.</summary>
+    /// <summary>
+    /// A game's information from the update server, filled in place as its replies arrive.
+    /// </summary>
     public class GameInfo
     {
         public GameInfo()
@@ -65,7 +67,9 @@ namespace Gaffeine.Data.Models
         // Versions
         public int GlobalVersion { get; set; }
 
-        /// <summary>A version to use instead of GlobalVersion; 0 or less means none.</summary>
+        /// <summary>
+        /// A version to use instead of GlobalVersion; 0 or less means none.
+        /// </summary>
         public int ForceGV { get; set; }
 
         public int HotFixVersion { get; set; }
@@ -161,19 +165,11 @@ namespace Gaffeine.Data.Models
 
         public bool WebUpdating { get; set; }
 
-        /// <summary>Adds a language the game offers; one of the same code is replaced.</summary>
+        /// <summary>
+        /// Adds a language the game offers; one of the same code is replaced.
+        /// </summary>
         public void AddLanguage(GameLanguage language)
         {
-            if (language == null)
-            {
-                return;
-            }
-
-            if (Languages == null)
-            {
-                Languages = new List<GameLanguage>();
-            }
-
             Languages.RemoveAll(x => x.Code == language.Code);
             Languages.Add(language);
         }

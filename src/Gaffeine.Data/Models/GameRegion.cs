@@ -2,7 +2,9 @@ using Gaffeine.Data.Enums;
 
 namespace Gaffeine.Data.Models
 {
-    /// <summary>A region a game is served in, with its argument format.</summary>
+    /// <summary>
+    /// A region a game is served in, with its argument format.
+    /// </summary>
     public class GameRegion
     {
         public GameRegionCode Code { get; set; }

@@ -3,10 +3,14 @@ using System.Collections.Generic;
 
 namespace Gaffeine.Data.Models
 {
-    /// <summary>A list of language package files.</summary>
+    /// <summary>
+    /// A list of language package files.
+    /// </summary>
     public class LanguagePackageFiles : List<LanguagePackageFile>
     {
-        /// <summary>Whether fileName is one of the listed files (either slash, case ignored).</summary>
+        /// <summary>
+        /// Whether fileName is one of the listed files (either slash, case ignored).
+        /// </summary>
         public bool Exists(string fileName)
         {
             if (string.IsNullOrEmpty(fileName))

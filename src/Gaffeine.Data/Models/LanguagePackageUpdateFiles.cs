@@ -1,6 +1,8 @@
 namespace Gaffeine.Data.Models
 {
-    /// <summary>The selected language's package file and the other languages' files to skip.</summary>
+    /// <summary>
+    /// The selected language's package file and the other languages' files to skip.
+    /// </summary>
     public class LanguagePackageUpdateFiles
     {
         public LanguagePackageFile IncludingFile { get; set; }

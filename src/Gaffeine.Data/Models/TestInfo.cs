@@ -2,7 +2,9 @@ using System.Collections.Generic;
 
 namespace Gaffeine.Data.Models
 {
-    /// <summary>A game's test mode settings, as the update server gives them.</summary>
+    /// <summary>
+    /// A game's test mode settings, as the update server gives them.
+    /// </summary>
     public class TestInfo
     {
         public string Type { get; private set; }

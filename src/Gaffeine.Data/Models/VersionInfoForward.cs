@@ -1,6 +1,8 @@
 namespace Gaffeine.Data.Models
 {
-    /// <summary>The version the update server prepares next for a game.</summary>
+    /// <summary>
+    /// The version the update server prepares next for a game.
+    /// </summary>
     public class VersionInfoForward
     {
         public string GameId { get; set; }

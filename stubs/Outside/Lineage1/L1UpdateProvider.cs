@@ -13,257 +13,251 @@ using System.Threading.Tasks;
 
 namespace PRIRAVIO.Lineage1
 {
-	/// <summary>
-	/// Start* and RestoreExecutableFiles run in the background and report through the registered
-	/// callbacks: progress per item, then the finish callback, then the result callback. Stop*
-	/// cancels the running work, which then finishes with <see cref="FinishInfo.FinishState.Cancel"/>.
-	/// </summary>
-	public class L1UpdateProvider
-	{
-		private const string PatchFolder = "patch";
+    /// <summary>
+    /// Start* and RestoreExecutableFiles run in the background and report through the registered
+    /// callbacks: progress per item, then the finish callback, then the result callback. Stop*
+    /// cancels the running work, which then finishes with <see cref="FinishInfo.FinishState.Cancel"/>.
+    /// </summary>
+    public class L1UpdateProvider
+    {
+        private const string PatchFolder = "patch";
 
-		private const string BackupFolder = "backup";
+        private const string BackupFolder = "backup";
 
-		private const string PackedListFile = "packed.txt";
+        private const string PackedListFile = "packed.txt";
 
-		private readonly object _SyncRoot = new object();
+        private readonly object _SyncRoot = new object();
 
-		private string _WorkingPath = string.Empty;
+        private string _WorkingPath = string.Empty;
 
-		private ServerType _ServerType = ServerType.Live;
+        private Action<ProgressInfo> _DownloadProgress;
 
-		private PackingVersion _PackingVersion = PackingVersion.v2;
+        private Action<ProgressInfo> _PackingProgress;
 
-		private Action<ProgressInfo> _DownloadProgress;
+        private Action<FinishInfo> _FinishInfoCallback;
 
-		private Action<ProgressInfo> _PackingProgress;
+        private Action<ResultInfo> _ResultInfoCallback;
 
-		private Action<FinishInfo> _FinishInfoCallback;
+        private volatile bool _DownloadStopRequested;
 
-		private Action<ResultInfo> _ResultInfoCallback;
+        private volatile bool _PackingStopRequested;
 
-		private volatile bool _DownloadStopRequested;
+        public string GetWorkingPath()
+        {
+            lock (_SyncRoot)
+            {
+                return _WorkingPath;
+            }
+        }
 
-		private volatile bool _PackingStopRequested;
+        public void SetWorkingPath(string path)
+        {
+            lock (_SyncRoot)
+            {
+                _WorkingPath = path ?? string.Empty;
+            }
+        }
 
-		public L1UpdateProvider()
-		{
-		}
+        /// <summary>
+        /// The update server the module talks to; the stand-in talks to none.
+        /// </summary>
+        public void SetServerType(ServerType serverType)
+        {
+        }
 
-		public string GetWorkingPath()
-		{
-			lock (_SyncRoot)
-			{
-				return _WorkingPath;
-			}
-		}
+        /// <summary>
+        /// The layout of the packed game data; the stand-in packs into a list.
+        /// </summary>
+        public void SetPackingVersion(PackingVersion packingVersion)
+        {
+        }
 
-		public void SetWorkingPath(string path)
-		{
-			lock (_SyncRoot)
-			{
-				_WorkingPath = path ?? string.Empty;
-			}
-		}
+        /// <summary>
+        /// Progress of StartDownload and of RestoreExecutableFiles.
+        /// </summary>
+        public void SetDownloadProgress(Action<ProgressInfo> callback)
+        {
+            lock (_SyncRoot)
+            {
+                _DownloadProgress = callback;
+            }
+        }
 
-		public void SetServerType(ServerType serverType)
-		{
-			lock (_SyncRoot)
-			{
-				_ServerType = serverType;
-			}
-		}
+        public void SetPackingProgress(Action<ProgressInfo> callback)
+        {
+            lock (_SyncRoot)
+            {
+                _PackingProgress = callback;
+            }
+        }
 
-		public void SetPackingVersion(PackingVersion packingVersion)
-		{
-			lock (_SyncRoot)
-			{
-				_PackingVersion = packingVersion;
-			}
-		}
+        public void SetFinishInfoCallback(Action<FinishInfo> callback)
+        {
+            lock (_SyncRoot)
+            {
+                _FinishInfoCallback = callback;
+            }
+        }
 
-		/// <summary>
-		/// Progress of StartDownload and of RestoreExecutableFiles.
-		/// </summary>
-		public void SetDownloadProgress(Action<ProgressInfo> callback)
-		{
-			lock (_SyncRoot)
-			{
-				_DownloadProgress = callback;
-			}
-		}
+        public void SetResultInfoCallback(Action<ResultInfo> callback)
+        {
+            lock (_SyncRoot)
+            {
+                _ResultInfoCallback = callback;
+            }
+        }
 
-		public void SetPackingProgress(Action<ProgressInfo> callback)
-		{
-			lock (_SyncRoot)
-			{
-				_PackingProgress = callback;
-			}
-		}
+        public UpdateOverview GetUpdateOverview()
+        {
+            return new UpdateOverview
+            {
+                DownloadFileCount = GetDownloadItems().Count,
+                PackingFileCount = GetPackingItems().Count
+            };
+        }
 
-		public void SetFinishInfoCallback(Action<FinishInfo> callback)
-		{
-			lock (_SyncRoot)
-			{
-				_FinishInfoCallback = callback;
-			}
-		}
+        public RecoveryOverview GetRecoveryOverview()
+        {
+            return new RecoveryOverview { RecoveryFileCount = GetRecoveryItems().Count };
+        }
 
-		public void SetResultInfoCallback(Action<ResultInfo> callback)
-		{
-			lock (_SyncRoot)
-			{
-				_ResultInfoCallback = callback;
-			}
-		}
+        public void StartDownload()
+        {
+            _DownloadStopRequested = false;
+            var workingPath = GetWorkingPath();
+            RunInBackground(GetDownloadItems(), _DownloadProgress, () => _DownloadStopRequested,
+                rel => CopyFile(Path.Combine(workingPath, PatchFolder, rel), Path.Combine(workingPath, rel)));
+        }
 
-		public UpdateOverview GetUpdateOverview()
-		{
-			return new UpdateOverview
-			{
-				DownloadFileCount = GetDownloadItems().Count,
-				PackingFileCount = GetPackingItems().Count
-			};
-		}
+        public void StopDownload()
+        {
+            _DownloadStopRequested = true;
+        }
 
-		public RecoveryOverview GetRecoveryOverview()
-		{
-			return new RecoveryOverview { RecoveryFileCount = GetRecoveryItems().Count };
-		}
+        public void StartPacking()
+        {
+            _PackingStopRequested = false;
+            var workingPath = GetWorkingPath();
+            RunInBackground(GetPackingItems(), _PackingProgress, () => _PackingStopRequested, rel =>
+            {
+                File.AppendAllText(Path.Combine(workingPath, PackedListFile), rel + Environment.NewLine);
+                File.Delete(Path.Combine(workingPath, PatchFolder, rel));
+            });
+        }
 
-		public void StartDownload()
-		{
-			_DownloadStopRequested = false;
-			var workingPath = GetWorkingPath();
-			RunInBackground(GetDownloadItems(), _DownloadProgress, () => _DownloadStopRequested,
-				rel => CopyFile(Path.Combine(workingPath, PatchFolder, rel), Path.Combine(workingPath, rel)));
-		}
+        public void StopPacking()
+        {
+            _PackingStopRequested = true;
+        }
 
-		public void StopDownload()
-		{
-			_DownloadStopRequested = true;
-		}
+        /// <summary>
+        /// Restores the game's executable files; reports through the download progress callback.
+        /// </summary>
+        public void RestoreExecutableFiles()
+        {
+            _DownloadStopRequested = false;
+            var workingPath = GetWorkingPath();
+            RunInBackground(GetRecoveryItems(), _DownloadProgress, () => _DownloadStopRequested,
+                rel => CopyFile(Path.Combine(workingPath, BackupFolder, rel), Path.Combine(workingPath, rel)));
+        }
 
-		public void StartPacking()
-		{
-			_PackingStopRequested = false;
-			var workingPath = GetWorkingPath();
-			RunInBackground(GetPackingItems(), _PackingProgress, () => _PackingStopRequested, rel =>
-			{
-				File.AppendAllText(Path.Combine(workingPath, PackedListFile), rel + Environment.NewLine);
-				File.Delete(Path.Combine(workingPath, PatchFolder, rel));
-			});
-		}
+        /// <summary>
+        /// Reports the number of items done (0 first, then after each item), stopping at the first
+        /// stop request or file error; then the finish and the result of this run.
+        /// </summary>
+        private void RunInBackground(IList<string> items, Action<ProgressInfo> progress, Func<bool> stopRequested,
+            Action<string> work)
+        {
+            Action<FinishInfo> finish;
+            Action<ResultInfo> result;
+            lock (_SyncRoot)
+            {
+                finish = _FinishInfoCallback;
+                result = _ResultInfoCallback;
+            }
 
-		public void StopPacking()
-		{
-			_PackingStopRequested = true;
-		}
+            Task.Run(() =>
+            {
+                var state = FinishInfo.FinishState.Success;
+                var errors = new List<ExceptionInfo>();
+                progress?.Invoke(new ProgressInfo { currentOrderInTotalItems = 0, totalOrderInTotalItems = items.Count });
+                for (var i = 0; i < items.Count; i++)
+                {
+                    if (stopRequested())
+                    {
+                        state = FinishInfo.FinishState.Cancel;
+                        break;
+                    }
 
-		/// <summary>
-		/// Restores the game's executable files; reports through the download progress callback.
-		/// </summary>
-		public void RestoreExecutableFiles()
-		{
-			_DownloadStopRequested = false;
-			var workingPath = GetWorkingPath();
-			RunInBackground(GetRecoveryItems(), _DownloadProgress, () => _DownloadStopRequested,
-				rel => CopyFile(Path.Combine(workingPath, BackupFolder, rel), Path.Combine(workingPath, rel)));
-		}
+                    try
+                    {
+                        work(items[i]);
+                    }
+                    catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+                    {
+                        state = FinishInfo.FinishState.Error;
+                        errors.Add(new ExceptionInfo(ExceptionCode.FileAccess, items[i] + ": " + e.Message));
+                        break;
+                    }
 
-		/// <summary>
-		/// Reports the number of items done (0 first, then after each item), stopping at the first
-		/// stop request or file error; then the finish and the result of this run.
-		/// </summary>
-		private void RunInBackground(IList<string> items, Action<ProgressInfo> progress, Func<bool> stopRequested,
-			Action<string> work)
-		{
-			Action<FinishInfo> finish;
-			Action<ResultInfo> result;
-			lock (_SyncRoot)
-			{
-				finish = _FinishInfoCallback;
-				result = _ResultInfoCallback;
-			}
+                    progress?.Invoke(new ProgressInfo { currentOrderInTotalItems = i + 1, totalOrderInTotalItems = items.Count });
+                }
 
-			Task.Run(() =>
-			{
-				var state = FinishInfo.FinishState.Success;
-				var errors = new List<ExceptionInfo>();
-				progress?.Invoke(new ProgressInfo { currentOrderInTotalItems = 0, totalOrderInTotalItems = items.Count });
-				for (var i = 0; i < items.Count; i++)
-				{
-					if (stopRequested())
-					{
-						state = FinishInfo.FinishState.Cancel;
-						break;
-					}
+                finish?.Invoke(new FinishInfo(state));
+                result?.Invoke(new ResultInfo(errors));
+            });
+        }
 
-					try
-					{
-						work(items[i]);
-					}
-					catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
-					{
-						state = FinishInfo.FinishState.Error;
-						errors.Add(new ExceptionInfo(ExceptionCode.FileAccess, items[i] + ": " + e.Message));
-						break;
-					}
+        /// <summary>
+        /// Patch files whose copy in the working path is missing or differs.
+        /// </summary>
+        private List<string> GetDownloadItems()
+        {
+            return GetChangedFiles(PatchFolder, true);
+        }
 
-					progress?.Invoke(new ProgressInfo { currentOrderInTotalItems = i + 1, totalOrderInTotalItems = items.Count });
-				}
+        /// <summary>
+        /// Patch files already in place in the working path.
+        /// </summary>
+        private List<string> GetPackingItems()
+        {
+            return GetChangedFiles(PatchFolder, false);
+        }
 
-				finish?.Invoke(new FinishInfo(state));
-				result?.Invoke(new ResultInfo(errors));
-			});
-		}
+        private List<string> GetRecoveryItems()
+        {
+            return GetChangedFiles(BackupFolder, true);
+        }
 
-		/// <summary>Patch files whose copy in the working path is missing or differs.</summary>
-		private List<string> GetDownloadItems()
-		{
-			return GetChangedFiles(PatchFolder, true);
-		}
+        /// <summary>
+        /// Paths relative to the folder of its files whose copy in the working path differs (or, with
+        /// changed false, is the same).
+        /// </summary>
+        private List<string> GetChangedFiles(string folder, bool changed)
+        {
+            var workingPath = GetWorkingPath();
+            var source = Path.Combine(workingPath, folder);
+            if (!Directory.Exists(source))
+            {
+                return new List<string>();
+            }
 
-		/// <summary>Patch files already in place in the working path.</summary>
-		private List<string> GetPackingItems()
-		{
-			return GetChangedFiles(PatchFolder, false);
-		}
+            return Directory.GetFiles(source, "*", SearchOption.AllDirectories)
+                .Select(x => x.Substring(source.Length).TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar))
+                .Where(x => changed != IsSameFile(Path.Combine(source, x), Path.Combine(workingPath, x)))
+                .OrderBy(x => x, StringComparer.Ordinal)
+                .ToList();
+        }
 
-		private List<string> GetRecoveryItems()
-		{
-			return GetChangedFiles(BackupFolder, true);
-		}
+        private static bool IsSameFile(string source, string target)
+        {
+            return File.Exists(target) && File.ReadAllBytes(source).SequenceEqual(File.ReadAllBytes(target));
+        }
 
-		/// <summary>
-		/// Paths relative to the folder of its files whose copy in the working path differs (or, with
-		/// changed false, is the same).
-		/// </summary>
-		private List<string> GetChangedFiles(string folder, bool changed)
-		{
-			var workingPath = GetWorkingPath();
-			var source = Path.Combine(workingPath, folder);
-			if (!Directory.Exists(source))
-			{
-				return new List<string>();
-			}
-
-			return Directory.GetFiles(source, "*", SearchOption.AllDirectories)
-				.Select(x => x.Substring(source.Length).TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar))
-				.Where(x => changed != IsSameFile(Path.Combine(source, x), Path.Combine(workingPath, x)))
-				.OrderBy(x => x, StringComparer.Ordinal)
-				.ToList();
-		}
-
-		private static bool IsSameFile(string source, string target)
-		{
-			return File.Exists(target) && File.ReadAllBytes(source).SequenceEqual(File.ReadAllBytes(target));
-		}
-
-		private static void CopyFile(string source, string target)
-		{
-			Directory.CreateDirectory(Path.GetDirectoryName(target));
-			File.Copy(source, target, true);
-		}
-	}
+        private static void CopyFile(string source, string target)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(target));
+            File.Copy(source, target, true);
+        }
+    }
 }

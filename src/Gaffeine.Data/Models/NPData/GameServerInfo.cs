@@ -1,6 +1,8 @@
 namespace Gaffeine.Data.Models.NPData
 {
-    /// <summary>The game server of the service region, as the update server gives it.</summary>
+    /// <summary>
+    /// The game server of the service region, as the update server gives it.
+    /// </summary>
     public class GameServerInfo
     {
         public string Name { get; private set; }

@@ -1,5 +1,4 @@
-// FileInfoMap_<GameId>_<version>.dat: plain text, one file a line, fields separated by a TAB
-// (or '|'):
+// FileInfoMap_<GameId>_<version>.dat: plain text, one file a line, fields separated by a TAB:
 //     FileName<TAB>FileSize<TAB>FileHash<TAB>FileLevel
 // FileName: path relative to the install folder ('\' or '/'; kept with '\'), FileSize: bytes,
 // FileHash: SHA-1 of the file as 40 hex digits, FileLevel: download level (0 counts as 1).
@@ -20,7 +19,7 @@ namespace Gaffeine.Data.Models.Update
     {
         private const int FieldCount = 4;
 
-        private static readonly char[] _FieldSeparators = { '\t', '|' };
+        private const char FieldSeparator = '\t';
 
         private Dictionary<string, FileInfo> _Map = new Dictionary<string, FileInfo>(StringComparer.OrdinalIgnoreCase);
         private List<KeyValuePair<string, FileInfo>> _List = new List<KeyValuePair<string, FileInfo>>();
@@ -117,7 +116,7 @@ namespace Gaffeine.Data.Models.Update
 
             return lines
                 .Where(line => line.Trim().Length > 0 && !line.TrimStart().StartsWith("#", StringComparison.Ordinal))
-                .Select(line => line.Split(_FieldSeparators).Select(field => field.Trim()).ToArray())
+                .Select(line => line.Split(FieldSeparator).Select(field => field.Trim()).ToArray())
                 .ToList();
         }
 

@@ -5,10 +5,14 @@ namespace Gaffeine.Data.Models.Update
     /// </summary>
     public enum InstallerDownloadType
     {
-        /// <summary>Plain HTTP download of the setup files.</summary>
+        /// <summary>
+        /// Plain HTTP download of the setup files.
+        /// </summary>
         SETUPFILE = 0,
 
-        /// <summary>Download through the grid download service.</summary>
+        /// <summary>
+        /// Download through the grid download service.
+        /// </summary>
         KAMUSE = 1
     }
 }

@@ -1,5 +1,4 @@
-// PatchFileInfo_<GameId>_<version>.dat: plain text, one entry a line, fields separated by a TAB
-// (or '|'):
+// PatchFileInfo_<GameId>_<version>.dat: plain text, one entry a line, fields separated by a TAB:
 //     FileName<TAB>FileSize<TAB>FileHash<TAB>UpdateType<TAB>FileSeparatedCount[<TAB>PartSize<TAB>PartHash]...
 // FileName: the installed file's relative path ('\' or '/'; kept with '\'), or that path plus
 // ".dlt" for its delta (VCDIFF) entry. The entry's file sits LZMA-compressed in the repository's

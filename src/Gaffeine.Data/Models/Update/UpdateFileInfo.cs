@@ -17,11 +17,6 @@ namespace Gaffeine.Data.Models.Update
         /// </summary>
         public UpdateFileInfo(FileInfo fileInfo, PatchInfo patchInfo, UpdateFileType type, string repositoryAddress, string gameId, int globalVersion)
         {
-            if (patchInfo == null)
-            {
-                throw new ArgumentNullException(nameof(patchInfo));
-            }
-
             FileName = fileInfo?.FileName ?? patchInfo.FileName;
             FileSize = fileInfo?.FileSize ?? patchInfo.FileSize;
             FileHash = fileInfo?.FileHash ?? patchInfo.FileHash;
@@ -48,11 +43,6 @@ namespace Gaffeine.Data.Models.Update
         /// </summary>
         public UpdateFileInfo(FileInfo fileInfo)
         {
-            if (fileInfo == null)
-            {
-                throw new ArgumentNullException(nameof(fileInfo));
-            }
-
             FileName = fileInfo.FileName;
             FileSize = fileInfo.FileSize;
             FileHash = fileInfo.FileHash;

@@ -11,16 +11,24 @@ namespace Gaffeine.Data.Models.Update
         /// </summary>
         None = 0,
 
-        /// <summary>Changed in this version; a sequential update downloads the whole file.</summary>
+        /// <summary>
+        /// Changed in this version; a sequential update downloads the whole file.
+        /// </summary>
         Plain = 1,
 
-        /// <summary>Changed in this version; a delta is given under the name "&lt;name&gt;.dlt".</summary>
+        /// <summary>
+        /// Changed in this version; a delta is given under the name "&lt;name&gt;.dlt".
+        /// </summary>
         HalfOfGarlic = 2,
 
-        /// <summary>A core package of a separate release.</summary>
+        /// <summary>
+        /// A core package of a separate release.
+        /// </summary>
         Core = 3,
 
-        /// <summary>A further package of a separate release.</summary>
+        /// <summary>
+        /// A further package of a separate release.
+        /// </summary>
         Separate = 4
     }
 }

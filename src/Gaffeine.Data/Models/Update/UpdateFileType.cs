@@ -5,22 +5,34 @@ namespace Gaffeine.Data.Models.Update
     /// </summary>
     public enum UpdateFileType
     {
-        /// <summary>A whole-file download, used for recovery.</summary>
+        /// <summary>
+        /// A whole-file download, used for recovery.
+        /// </summary>
         Null = 0,
 
-        /// <summary>A whole-file download of a file that differs from the file map.</summary>
+        /// <summary>
+        /// A whole-file download of a file that differs from the file map.
+        /// </summary>
         Default,
 
-        /// <summary>A whole-file download chosen by a sequential update.</summary>
+        /// <summary>
+        /// A whole-file download chosen by a sequential update.
+        /// </summary>
         Direct,
 
-        /// <summary>A delta file applied to the installed file.</summary>
+        /// <summary>
+        /// A delta file applied to the installed file.
+        /// </summary>
         Changed,
 
-        /// <summary>An installed file the new version no longer has; it is deleted.</summary>
+        /// <summary>
+        /// An installed file the new version no longer has; it is deleted.
+        /// </summary>
         Removed,
 
-        /// <summary>A delta that failed to give the expected file; the whole file is downloaded instead.</summary>
+        /// <summary>
+        /// A delta that failed to give the expected file; the whole file is downloaded instead.
+        /// </summary>
         CorruptedInRepeat
     }
 }

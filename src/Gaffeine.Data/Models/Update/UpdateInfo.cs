@@ -25,19 +25,29 @@ namespace Gaffeine.Data.Models.Update
             };
         }
 
-        /// <summary>The global version updated from.</summary>
+        /// <summary>
+        /// The global version updated from.
+        /// </summary>
         public int OldGlobalVersion { get; set; }
 
-        /// <summary>The global version updated to.</summary>
+        /// <summary>
+        /// The global version updated to.
+        /// </summary>
         public int NewGlobalVersion { get; set; }
 
-        /// <summary>The files of the version updated from.</summary>
+        /// <summary>
+        /// The files of the version updated from.
+        /// </summary>
         public FileInfoMap OldFileInfoMap { get; set; }
 
-        /// <summary>The files of the version updated to.</summary>
+        /// <summary>
+        /// The files of the version updated to.
+        /// </summary>
         public FileInfoMap NewFileInfoMap { get; set; }
 
-        /// <summary>The patch repository entries of the version updated to.</summary>
+        /// <summary>
+        /// The patch repository entries of the version updated to.
+        /// </summary>
         public PatchInfoMap NewPatchInfoMap { get; set; }
 
         /// <summary>

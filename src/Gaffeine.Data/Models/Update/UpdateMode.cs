@@ -5,28 +5,44 @@ namespace Gaffeine.Data.Models.Update
     /// </summary>
     public enum UpdateMode
     {
-        /// <summary>Downloads by file level, lowest level first.</summary>
+        /// <summary>
+        /// Downloads by file level, lowest level first.
+        /// </summary>
         Level,
 
-        /// <summary>Downloads every file that differs from the newest file map.</summary>
+        /// <summary>
+        /// Downloads every file that differs from the newest file map.
+        /// </summary>
         Direct,
 
-        /// <summary>Steps through each global version in turn, using delta files where given.</summary>
+        /// <summary>
+        /// Steps through each global version in turn, using delta files where given.
+        /// </summary>
         Sequential,
 
-        /// <summary>Downloads the separately released packages up to the server's download index.</summary>
+        /// <summary>
+        /// Downloads the separately released packages up to the server's download index.
+        /// </summary>
         Separate,
 
-        /// <summary>Checks the installed files and downloads the damaged ones.</summary>
+        /// <summary>
+        /// Checks the installed files and downloads the damaged ones.
+        /// </summary>
         FileCheck,
 
-        /// <summary>Downloads the files of the chosen language package.</summary>
+        /// <summary>
+        /// Downloads the files of the chosen language package.
+        /// </summary>
         LanguageUpdate,
 
-        /// <summary>The mode before one has been chosen.</summary>
+        /// <summary>
+        /// The mode before one has been chosen.
+        /// </summary>
         US4,
 
-        /// <summary>Nothing to update.</summary>
+        /// <summary>
+        /// Nothing to update.
+        /// </summary>
         Skip
     }
 }

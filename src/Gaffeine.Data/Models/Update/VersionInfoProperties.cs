@@ -10,19 +10,29 @@ namespace Gaffeine.Data.Models.Update
         /// </summary>
         public string VersionInfo => "VersionInfo";
 
-        /// <summary>The installed global version.</summary>
+        /// <summary>
+        /// The installed global version.
+        /// </summary>
         public string GlobalVersion { get; set; }
 
-        /// <summary>The number of separate release packages installed.</summary>
+        /// <summary>
+        /// The number of separate release packages installed.
+        /// </summary>
         public string DownloadIndex { get; set; }
 
-        /// <summary>The file level being downloaded.</summary>
+        /// <summary>
+        /// The file level being downloaded.
+        /// </summary>
         public string DownloadLevel { get; set; }
 
-        /// <summary>The highest file level installed.</summary>
+        /// <summary>
+        /// The highest file level installed.
+        /// </summary>
         public string LocalLevel { get; set; }
 
-        /// <summary>The installed language package.</summary>
+        /// <summary>
+        /// The installed language package.
+        /// </summary>
         public string LanguagePackage { get; set; }
     }
 }
