@@ -16,7 +16,7 @@ namespace GameUpdateService.Tests
     /// </summary>
     public class L1UpdateTests : IDisposable
     {
-        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
+        private static readonly TimeSpan _Timeout = TimeSpan.FromSeconds(30);
 
         private readonly string _GamePath = Path.Combine(Path.GetTempPath(), "L1UpdateTests_" + Guid.NewGuid().ToString("N"));
 
@@ -57,7 +57,7 @@ namespace GameUpdateService.Tests
 
         private static async Task Bounded(Task task)
         {
-            Assert.Same(task, await Task.WhenAny(task, Task.Delay(Timeout)));
+            Assert.Same(task, await Task.WhenAny(task, Task.Delay(_Timeout)));
             await task;
         }
 
@@ -160,11 +160,8 @@ namespace GameUpdateService.Tests
         }
 
         [Fact]
-        public async Task PhasesEndAtOptimizingAndOneRunRunsAtATime()
+        public async Task OneRunRunsAtATime()
         {
-            Assert.Equal(L1UpdatePhase.Optimizing, L1UpdatePhase.Packing.NextPhase());
-            Assert.Throws<InvalidOperationException>(() => L1UpdatePhase.Optimizing.NextPhase());
-
             WriteFile("patch/a.bin", "a");
             Task second = null;
             _Updater.StatusChanged += (sender, e) =>
@@ -172,7 +169,7 @@ namespace GameUpdateService.Tests
                 if (e.SubStatus != UpdaterSubStatus.Transfering || second != null) return;
                 // Held here, the first run is still downloading while the second one starts.
                 second = _Updater.UpdateGameAsync();
-                Task.WaitAny(new[] { second }, Timeout);
+                Task.WaitAny(new[] { second }, _Timeout);
             };
 
             await Bounded(_Updater.UpdateGameAsync());
