@@ -67,8 +67,8 @@ namespace GameUpdateService
             }
 
             var configurator = new L1SubscribeConfigurator();
-            configurator.AddStateHandler(L1UpdatePhase.Downloading, CreatePhaseSubscriber(_UpdateProgress, UpdaterStatus.Update, UpdaterSubStatus.Transfering));
-            configurator.AddStateHandler(L1UpdatePhase.Packing, CreatePhaseSubscriber(_UpdateProgress, UpdaterStatus.Update, UpdaterSubStatus.Installing));
+            configurator.AddStateHandler(L1UpdatePhase.Downloading, CreatePhaseSubscriber(UpdaterStatus.Update, UpdaterSubStatus.Transfering));
+            configurator.AddStateHandler(L1UpdatePhase.Packing, CreatePhaseSubscriber(UpdaterStatus.Update, UpdaterSubStatus.Installing));
             configurator.AddStateHandler(L1UpdatePhase.Done, new L1RelaySubscriber(_ => { }, _ => { }, OnRunCompleted));
 
             // Ends when the Done state reports; canceled when the run was stopped.
@@ -92,8 +92,8 @@ namespace GameUpdateService
 
             // A recovery run goes on to packing like a download does.
             var configurator = new L1SubscribeConfigurator();
-            configurator.AddStateHandler(L1UpdatePhase.Recovering, CreatePhaseSubscriber(_RecoveryProgress, UpdaterStatus.Recover, UpdaterSubStatus.Transfering));
-            configurator.AddStateHandler(L1UpdatePhase.Packing, CreatePhaseSubscriber(_RecoveryProgress, UpdaterStatus.Recover, UpdaterSubStatus.Installing));
+            configurator.AddStateHandler(L1UpdatePhase.Recovering, CreatePhaseSubscriber(UpdaterStatus.Recover, UpdaterSubStatus.Transfering));
+            configurator.AddStateHandler(L1UpdatePhase.Packing, CreatePhaseSubscriber(UpdaterStatus.Recover, UpdaterSubStatus.Installing));
             configurator.AddStateHandler(L1UpdatePhase.Done, new L1RelaySubscriber(_ => { }, _ => { }, OnRunCompleted));
 
             await _UpdateManager.StartAsync(InstallPath, true, configurator);
@@ -151,7 +151,7 @@ namespace GameUpdateService
         /// A phase's start raises its status; each file it finishes moves the run's progress on,
         /// counted in the controller's files. Its result reaches OnRunCompleted through the Done state.
         /// </summary>
-        private L1RelaySubscriber CreatePhaseSubscriber(IL1ProgressController progress, UpdaterStatus status, UpdaterSubStatus subStatus)
+        private L1RelaySubscriber CreatePhaseSubscriber(UpdaterStatus status, UpdaterSubStatus subStatus)
         {
             return new L1RelaySubscriber(
                 started =>
@@ -161,10 +161,10 @@ namespace GameUpdateService
                 },
                 reporter =>
                 {
-                    progress.MoveNext();
-                    DownloadTotalSize = progress.UpdateCount;
-                    Progress = progress.ProgressPercent;
-                    CurrentDownloadSize = progress.ProgressCount;
+                    CurrentProgress.MoveNext();
+                    DownloadTotalSize = CurrentProgress.UpdateCount;
+                    Progress = CurrentProgress.ProgressPercent;
+                    CurrentDownloadSize = CurrentProgress.ProgressCount;
                 },
                 _ => { });
         }
