@@ -116,7 +116,7 @@ namespace GameUpdateService.Tests
         /// <summary>
         /// The language package map as the game information gives it, with <paramref name="selected"/> chosen.
         /// </summary>
-        private static Gaffeine.Data.Models.Games.Game WithLanguages(Gaffeine.Data.Models.Games.Game game, string selected)
+        internal static Gaffeine.Data.Models.Games.Game WithLanguages(Gaffeine.Data.Models.Games.Game game, string selected)
         {
             game.MapInfo[GameInfoKind.LanguagePakInfo] = new[] { "ko-KR", "en-US", "zh-CN" }
                 .Select(code => new KeyValuePair<string, string>(code, $"Lang/{code.Substring(0, 2)}.pak")).ToList();

@@ -68,7 +68,8 @@ namespace GameUpdateService.Tests
                     File.AppendAllText(Path.Combine(repo.InstallPath, $"FileInfoMap_{repo.GameId}.dat"), "Other.txt\t1\tAB\t1\n");
                 }
 
-                var game = repo.NewGame(2);
+                // With a language package map too: a new version is not left to the language update.
+                var game = FileCheckTests.WithLanguages(repo.NewGame(2), "en-US");
                 game.MultiVersionUpdateMode = 1;
                 game.SequentialUpdateThreshold = sequentialThreshold;
                 var updater = new US4GameUpdater(game);

@@ -145,7 +145,7 @@ namespace GameUpdateService.Updaters.US4Updater
             {
                 Mode = UpdateMode.Separate;
             }
-            else if (_NeedsLanguagePackageUpdate)
+            else if (_NeedsLanguagePackageUpdate && _GlobalVersionCount == 0)
             {
                 Mode = UpdateMode.LanguageUpdate;
             }
