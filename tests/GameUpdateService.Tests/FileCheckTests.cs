@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading.Tasks;
 using Gaffeine.Data;
 using Gaffeine.Data.AppLanguages;
@@ -89,6 +92,43 @@ namespace GameUpdateService.Tests
 
                 TestRepository.Run(updater, pause ? (Func<Task>)updater.ResumeCurrentActionAsync : updater.UpdateGameAsync);
                 Assert.Equal(big, File.ReadAllBytes(repo.Installed("Data\\Big.pak")));
+            }
+        }
+
+        [Fact]
+        public void CancelWhileTheUpdateLooksUpItsMapIsReportedAndNothingStarts()
+        {
+            using (var repo = new TestRepository())
+            {
+                // A repository that holds the first request until the cancel is in, answers it
+                // with 404, and then is gone.
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                var game = repo.NewGame(1);
+                game.RepositoryUrl = $"127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
+                var updater = new US4GameUpdater(game);
+
+                var seen = TestRepository.Run(updater, async () =>
+                {
+                    var update = Task.Run(updater.UpdateGameAsync);
+                    using (var client = listener.AcceptTcpClient())
+                    {
+                        await updater.CancelCurrentActionAsync();
+                        var reader = new StreamReader(client.GetStream());
+                        while (!string.IsNullOrEmpty(reader.ReadLine()))
+                        {
+                        }
+
+                        var reply = Encoding.ASCII.GetBytes("HTTP/1.1 404 Not Found\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+                        client.GetStream().Write(reply, 0, reply.Length);
+                    }
+
+                    listener.Stop();
+                    await update;
+                }, x => x.SubStatus == UpdaterSubStatus.Cancel || x.SubStatus == UpdaterSubStatus.Error);
+
+                Assert.Equal(UpdaterSubStatus.Cancel, seen.Last().SubStatus);
+                Assert.DoesNotContain(seen, x => x.SubStatus == UpdaterSubStatus.Preparing);
             }
         }
 

@@ -165,13 +165,15 @@ namespace GameUpdateService.Tests
 
         /// <summary>
         /// Runs <paramref name="action"/> and waits (bounded) for a status <paramref name="until"/>
-        /// accepts, by default completed or an error; returns every status seen.
+        /// accepts, by default completed or an error; returns every status seen. An error fails
+        /// the run unless <paramref name="errors"/> is given to collect them.
         /// </summary>
-        public static List<StatusChangedArgs> Run(GameUpdaterBase updater, Func<Task> action, Func<StatusChangedArgs, bool> until = null)
+        public static List<StatusChangedArgs> Run(GameUpdaterBase updater, Func<Task> action, Func<StatusChangedArgs, bool> until = null, List<string> errors = null)
         {
             until = until ?? (e => e.Status == UpdaterStatus.completed || e.SubStatus == UpdaterSubStatus.Error);
             var seen = new List<StatusChangedArgs>();
-            var errors = new List<string>();
+            var errorsExpected = errors != null;
+            errors = errors ?? new List<string>();
             using (var done = new ManualResetEventSlim())
             {
                 EventHandler<StatusChangedArgs> onStatus = (s, e) =>
@@ -195,7 +197,7 @@ namespace GameUpdateService.Tests
                     var finished = done.Wait(TimeSpan.FromSeconds(45));
                     lock (seen)
                     {
-                        Assert.True(finished && errors.Count == 0, $"errors: {string.Join("; ", errors)}; statuses: {string.Join(", ", seen.Select(x => $"{x.Status}/{x.SubStatus}"))}");
+                        Assert.True(finished && (errorsExpected || errors.Count == 0), $"errors: {string.Join("; ", errors)}; statuses: {string.Join(", ", seen.Select(x => $"{x.Status}/{x.SubStatus}"))}");
                         return seen.ToList();
                     }
                 }

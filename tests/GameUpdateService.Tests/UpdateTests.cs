@@ -104,6 +104,28 @@ namespace GameUpdateService.Tests
         }
 
         [Fact]
+        public void DamagedArchiveEndsInAnErrorAndKeepsTheInstalledFile()
+        {
+            using (var repo = new TestRepository())
+            {
+                var v1 = new[] { new RepoFile("Bin\\Game.dll", "game version one") };
+                repo.AddVersion(1, v1);
+                repo.AddVersion(2, new RepoFile("Bin\\Game.dll", "game version two"));
+                repo.Install(1, v1);
+                var zip = Path.Combine(repo.PatchFolder(2), "Bin/Game.dll.zip");
+                File.WriteAllBytes(zip, File.ReadAllBytes(zip).Take(20).ToArray());
+                var updater = new US4GameUpdater(repo.NewGame(2));
+                var errors = new List<string>();
+
+                var seen = TestRepository.Run(updater, updater.UpdateGameAsync, errors: errors);
+
+                Assert.Equal(UpdaterSubStatus.Error, seen.Last().SubStatus);
+                Assert.Contains(errors, x => x.StartsWith("19 DC_"));
+                Assert.Equal("game version one", File.ReadAllText(repo.Installed("Bin\\Game.dll")));
+            }
+        }
+
+        [Fact]
         public void LevelUpdateAllowsStartingTheGameAfterLevelOne()
         {
             using (var repo = new TestRepository())

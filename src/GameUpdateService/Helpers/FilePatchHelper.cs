@@ -103,8 +103,9 @@ namespace GameUpdateService.Helpers
             }
             catch (Exception e)
             {
-                // Errors are only logged; the caller is not told the decompression failed.
+                // Errors are logged and rethrown, so the caller knows the decompression failed.
                 Logger.Instance.Error(e);
+                throw;
             }
         }
     }

@@ -16,6 +16,7 @@ namespace GameUpdateService.Updaters.US4Updater
         #region Field
         private bool _IsSameFileInfoMapHash = false;
         private IUS4Updater _Updater = null;
+        private bool _IsStopped = false;
         #endregion
 
         #region Access
@@ -25,18 +26,22 @@ namespace GameUpdateService.Updaters.US4Updater
         }
         public override void Start()
         {
+            _IsStopped = false;
             StartUpdate();
         }
         public override void Stop()
         {
+            _IsStopped = true;
             _Updater?.Stop();
         }
         public override void Pause()
         {
+            _IsStopped = true;
             _Updater?.Pause();
         }
         public override void Resume()
         {
+            _IsStopped = false;
             _Updater?.Resume();
         }
         #endregion
@@ -58,6 +63,14 @@ namespace GameUpdateService.Updaters.US4Updater
             _Updater = US4UpdaterFactory.Creator(Mode);
             _Updater.Init(_Game, _InstallPath, _LanguagePackageUpdateFiles);
             EventRegister();
+
+            // A stop that came while the update was being initialized leaves the updater created
+            // but not started: the stop is reported, and Resume starts it.
+            if (_IsStopped)
+            {
+                OnUpdateStop();
+                return;
+            }
 
             _Updater.Start(); // _Updater 할당 후 실행
         }

@@ -147,6 +147,11 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
             {
                 Logger.Instance.Error(ex);
                 Stop();
+                // A thread aborted as its process ends is no failure of the update.
+                if (!(ex is ThreadAbortException))
+                {
+                    OnUpdateError(new UpdateErrorData { ErrorException = ex, ErrorCode = 18, DetailErrorMsg = "UC" });
+                }
             }
         }
 
@@ -344,7 +349,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
             return await DownloadByHttpWebRequester(_CancellationTokenSource.Token, downloadPath, fileInfoUrl, null, false);
         }
 
-        protected void DeCompressFiles(string inputFile, string outputFile, bool isDelete = true)
+        protected bool DeCompressFiles(string inputFile, string outputFile, bool isDelete = true)
         {
             try
             {
@@ -355,11 +360,13 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
                 {
                     info.Delete();
                 }
+                return true;
             }
             catch (Exception ex)
             {
                 Logger.Instance.Error(ex);
                 OnUpdateError(new UpdateErrorData { ErrorException = ex, ErrorCode = 19, DetailErrorMsg = "DC_" + inputFile });
+                return false;
             }
         }
 
@@ -514,9 +521,8 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
                                 downloadSize => { OnProgress(downloadSize); },
                                 true))
                             {
-                                // A failed download surfaces as OperationCanceledException only if
-                                // cancellation was requested. Otherwise the loop goes on and tries
-                                // to decompress a file that may be incomplete.
+                                // A failed download has raised the error, which stops (cancels) the
+                                // run, so this throws and the file is not decompressed.
                                 _CancellationTokenSource.Token.ThrowIfCancellationRequested();
                             }
                             await DecompressAndPatchAsync(localPatchFolderPath, updateList, item);
@@ -640,8 +646,12 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
             }
 
             // isDelete is false, so the downloaded archive stays on disk. A later pass then finds
-            // it with a matching hash and can skip the download.
-            await Task.Run(() => DeCompressFiles(decompressInputFileName, outputPatchFilePath, false));
+            // it with a matching hash and can skip the download. A failed decompression has raised
+            // the error, and the installed file is left as it is.
+            if (!await Task.Run(() => DeCompressFiles(decompressInputFileName, outputPatchFilePath, false)))
+            {
+                return;
+            }
 
             if (changedInfo.UpdateFileType == UpdateFileType.Changed)
             {
