@@ -128,6 +128,60 @@ namespace GameUpdateService.Tests
         }
 
         [Fact]
+        public async Task InstallDownloadsAgainFromTheStartWhatCannotResume()
+        {
+            var game = NewGame();
+            var data = Enumerable.Range(0, 300000).Select(i => (byte)i).ToArray();
+            var setupUrl = Serve(game.GameId, "setup.exe", File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "setup.exe")));
+            var longerUrl = Serve(game.GameId, "longer.bin", data);
+            game.InstallArgs = "/S /GAMEID={{game_id}} /ROOT=" + _RegistryRoot.Replace('\\', '/') + " /D={{location}}";
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var wholePrefix = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/";
+            listener.Stop();
+            using (var wholeServer = new HttpListener())
+            {
+                // A server that ignores Range: every answer is the whole file (200).
+                wholeServer.Prefixes.Add(wholePrefix);
+                wholeServer.Start();
+                Task.Run(async () =>
+                {
+                    while (wholeServer.IsListening)
+                    {
+                        var context = await wholeServer.GetContextAsync();
+                        context.Response.ContentLength64 = data.Length;
+                        try { context.Response.OutputStream.Write(data, 0, data.Length); context.Response.Close(); } catch (Exception) { }
+                    }
+                });
+                var updater = NewInstaller(game, wholePrefix + "whole.bin", longerUrl, setupUrl);
+                // A partial download of the first, and a stale file longer than the second.
+                Directory.CreateDirectory(updater.DownloadPath);
+                File.WriteAllBytes(Path.Combine(updater.DownloadPath, "whole.bin"), data.Take(1000).ToArray());
+                File.WriteAllBytes(Path.Combine(updater.DownloadPath, "longer.bin"), new byte[300100]);
+                byte[] whole = null, longer = null;
+                double overCount = -1;
+                updater.StatusChanged += (sender, e) =>
+                {
+                    if (e.SubStatus == UpdaterSubStatus.SetupFileMoved)
+                    {
+                        whole = File.ReadAllBytes(Path.Combine(updater.DownloadPath, "whole.bin"));
+                        longer = File.ReadAllBytes(Path.Combine(updater.DownloadPath, "longer.bin"));
+                        overCount = updater.CurrentDownloadSize - updater.DownloadTotalSize;
+                    }
+                };
+                var completed = new TaskCompletionSource<Game>();
+                updater.GameInstallCompleted += (sender, e) => completed.TrySetResult(e);
+
+                await updater.InstallGameAsync();
+
+                Assert.Same(completed.Task, await Task.WhenAny(completed.Task, Task.Delay(40000)));
+                Assert.Equal(data, whole);
+                Assert.Equal(data, longer);
+                Assert.Equal(0, overCount);
+            }
+        }
+
+        [Fact]
         public async Task InstallWithoutASetupFileEndsInErrorOccured()
         {
             var game = NewGame();

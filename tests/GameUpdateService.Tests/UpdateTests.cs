@@ -38,6 +38,8 @@ namespace GameUpdateService.Tests
                 repo.AddVersion(1, v1);
                 repo.AddVersion(2, new RepoFile("Bin\\Game.dll", "game version two") { DeltaFrom = "game version one" });
                 repo.Install(1, v1);
+                // An earlier cut-off check left its temp map archive behind.
+                File.WriteAllText(Path.Combine(repo.InstallPath, $"FileInfoMap_Temp_{repo.GameId}.dat.zip"), "left over");
                 var game = repo.NewGame(2);
                 game.MultiVersionUpdateMode = 1;
                 game.SequentialUpdateThreshold = 5;

@@ -18,8 +18,10 @@ namespace GameUpdateService.Helpers
                 return null;
             }
 
-            var _sha1Csp = new SHA1CryptoServiceProvider();
-            return BitConverter.ToString(_sha1Csp.ComputeHash(_dataStream)).Replace("-", String.Empty);
+            using (var _sha1Csp = new SHA1CryptoServiceProvider())
+            {
+                return BitConverter.ToString(_sha1Csp.ComputeHash(_dataStream)).Replace("-", String.Empty);
+            }
         }
 
         public static bool CompareHash(Stream _origin, string _sourceHexHash)

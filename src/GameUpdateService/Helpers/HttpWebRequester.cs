@@ -35,7 +35,7 @@ namespace GameUpdateService.Helpers
 
         /// <summary>
         /// The argument is a byte delta, not a running total: resumed bytes are reported once, then
-        /// each chunk's size.
+        /// each chunk's size; bytes a restarted download drops are taken back as a negative delta.
         /// </summary>
         public delegate void DownloadProgressDelegate(long downloadSize);
 
@@ -173,19 +173,25 @@ namespace GameUpdateService.Helpers
                             // failed attempt appended.
                             localFileSize = fileInfo.Length;
 
-                            if (isSendProgress)
+                            if (isSendProgress && triedCount == 1)
                             {
                                 // Reports the bytes already on disk first, so the chunk deltas
-                                // that follow add up to the file's full size.
+                                // that follow add up to the file's full size. A retry's bytes
+                                // were already reported as chunks.
                                 DownloadProgressChanged?.Invoke(localFileSize);
                             }
 
-                            // Sizes are compared by equality only; a local file longer than the
-                            // remote one is not caught here and is requested again from its own
-                            // length.
-                            if (await GetContentLengthFromUrlAsync(url) == localFileSize)
+                            var remoteFileSize = await GetContentLengthFromUrlAsync(url);
+                            if (remoteFileSize == localFileSize)
                             {
                                 return;
+                            }
+
+                            // A local file longer than the remote one, or a remote size not
+                            // given (-1), cannot be resumed: the whole file is asked for.
+                            if (remoteFileSize < localFileSize)
+                            {
+                                localFileSize = 0;
                             }
                         }
 
@@ -216,11 +222,11 @@ namespace GameUpdateService.Helpers
                         servicePoint.BindIPEndPointDelegate = (BindIPEndPoint)
                             Delegate.Combine(servicePoint.BindIPEndPointDelegate, endPointdelegate);
 
-                        // Append mode keeps the earlier bytes so the ranged response continues the
-                        // file instead of overwriting it.
+                        // The earlier bytes are kept until the response shows where its body
+                        // starts.
                         using (var saveFileStream = new FileStream(
                             downloadFilePath,
-                            FileMode.Append,
+                            FileMode.OpenOrCreate,
                             FileAccess.Write,
                             FileShare.ReadWrite))
                         {
@@ -236,6 +242,18 @@ namespace GameUpdateService.Helpers
                                     {
                                         statusCode = (int)httpRes.StatusCode;
                                     }
+
+                                    // A ranged answer (206) continues the file; any other is the
+                                    // whole file (a server may ignore the range), which is
+                                    // written from the start, taking back what was reported past it.
+                                    var writePosition = statusCode == 206 ? localFileSize : 0;
+                                    if (isSendProgress && saveFileStream.Length > writePosition)
+                                    {
+                                        DownloadProgressChanged?.Invoke(writePosition - saveFileStream.Length);
+                                    }
+
+                                    saveFileStream.SetLength(writePosition);
+                                    saveFileStream.Seek(writePosition, SeekOrigin.Begin);
 
                                     var bytesRead = await respStream.ReadAsync(
                                         buffer,
@@ -330,9 +348,9 @@ namespace GameUpdateService.Helpers
         }
 
         /// <summary>
-        /// Downloads url to "tempPath.zip", unpacks it if the URL contains ".zip", hashes tempPath,
-        /// and deletes both files. Any failure or cancellation gives null. Appending means
-        /// leftovers from an earlier run are kept in the archive.
+        /// Downloads url to "tempPath.zip", unpacks it if the URL contains ".zip", hashes tempPath
+        /// (or the download itself otherwise), and deletes both files. Any failure or cancellation
+        /// gives null. A leftover archive from an earlier run is overwritten.
         /// </summary>
         public async Task<string> GetHashValueFileByHttpWebRequest(
             CancellationToken cancellationToken,
@@ -342,13 +360,13 @@ namespace GameUpdateService.Helpers
             try
             {
                 var httpWebRequest = CreateHttpWebRequest(url);
-                // Cancellation aborts the request, which makes pending reads fail and end up in
-                // the catch blocks.
-                cancellationToken
-                    .Register(httpWebRequest.Abort);
-
                 string hashValue = null;
-                using (var saveFileStream = new FileStream($@"{tempPath }.zip", FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
+
+                // Cancellation aborts the request, which makes pending reads fail and end up in
+                // the catch blocks; the registration is released once the download ends.
+                using (cancellationToken
+                    .Register(httpWebRequest.Abort))
+                using (var saveFileStream = new FileStream($@"{tempPath }.zip", FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
                 {
                     using (var httpWebResponse = httpWebRequest.GetResponse())
                     {
@@ -372,9 +390,8 @@ namespace GameUpdateService.Helpers
                 }
                 else
                 {
-                    // Without ".zip" in the URL nothing writes tempPath itself, so the hash is
-                    // taken of whatever is already there.
-                    hashValue = FilePatchHelper.MakeFileHash(tempPath);
+                    // Without ".zip" in the URL the download itself is hashed.
+                    hashValue = FilePatchHelper.MakeFileHash($@"{tempPath }.zip");
                 }
 
                 File.Delete($@"{tempPath }.zip");

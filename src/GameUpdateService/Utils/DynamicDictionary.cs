@@ -104,9 +104,8 @@ namespace GameUpdateService.Utils
         /// <returns></returns>
         public IDictionary<string, string> AsDictionary()
         {
-            // A null value makes ToString throw NullReferenceException. Values are flattened to
-            // their ToString text.
-            return _dictionary.ToDictionary(x => x.Key, x => (string)x.Value.ToString());
+            // Values are flattened to their ToString text; a null value stays null.
+            return _dictionary.ToDictionary(x => x.Key, x => (string)x.Value?.ToString());
         }
 
         /// <summary>
