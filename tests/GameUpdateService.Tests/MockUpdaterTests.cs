@@ -157,6 +157,25 @@ namespace GameUpdateService.Tests
             }
         }
 
+        [Theory]
+        [InlineData(UpdaterSubStatus.Pause)]
+        [InlineData(UpdaterSubStatus.CancelCurrentAction)]
+        public void PauseOrCancelDuringTheLevelPauseOfAnUpdateStopsTheDownload(UpdaterSubStatus expected)
+        {
+            using (var ui = new UiThread("MockAion_" + Guid.NewGuid().ToString("N")))
+            {
+                ui.Run(updater => updater.UpdateGameAsync());
+
+                // About 26 s: four 5 s steps, the ticks up to level 1 and the level pause's first half second.
+                ui.WaitFor(UpdaterStatus.UpdateGame, UpdaterSubStatus.AddtionalProcessing, 40);
+                ui.Run(updater => expected == UpdaterSubStatus.Pause ? updater.PauseCurrentActionAsync() : updater.CancelCurrentActionAsync());
+
+                // Past the level pause's five seconds: a restarted timer would be back in DownloadPractically.
+                Thread.Sleep(7000);
+                Assert.Equal(expected, ui.Updater.SubStatus);
+            }
+        }
+
         [Fact]
         public async Task CheckUpdateAnswersByGameIdInStandby()
         {

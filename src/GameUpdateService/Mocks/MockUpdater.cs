@@ -317,6 +317,8 @@ namespace GameUpdateService.Mocks
                 case UpdaterSubStatus.PreProcessing:
                 case UpdaterSubStatus.Download:
                 case UpdaterSubStatus.DownloadPractically:
+                // The level pause of a level update (TimerTick) is still part of the download.
+                case UpdaterSubStatus.AddtionalProcessing when IsLevelUpdatePossibleGameStatus && LastDownloadLevelCompleted == 0:
                     OnStatusChanged(Status, UpdaterSubStatus.Pause);
                     break;
                 case UpdaterSubStatus.StandbyRunApp:
@@ -381,6 +383,7 @@ namespace GameUpdateService.Mocks
                 case UpdaterSubStatus.DownloadPractically:
                 case UpdaterSubStatus.Pause:
                 case UpdaterSubStatus.Decompress:
+                case UpdaterSubStatus.AddtionalProcessing when IsLevelUpdatePossibleGameStatus && LastDownloadLevelCompleted == 0:
                     OnStatusChanged(Status, UpdaterSubStatus.CancelCurrentAction);
                     break;
 
@@ -709,11 +712,13 @@ namespace GameUpdateService.Mocks
                         // The level pause holds the tick for DueTime plus five seconds; the timer
                         // is stopped during it so ticks do not pile up, and
                         // LastDownloadLevelCompleted is set to 1 only afterwards, so the pause
-                        // runs once per download.
+                        // runs once per download. A pause or cancel during it leaves the timer
+                        // stopped; a resume starts it again.
                         await Task.Delay(5000);
 
                         LastDownloadLevelCompleted = 1;
-                        _Timer.Start();
+                        if (SubStatus == UpdaterSubStatus.AddtionalProcessing)
+                            _Timer.Start();
                     }
                     else
                     {
