@@ -234,6 +234,7 @@ namespace GameUpdateService.Mocks
         {
             Logger.Instance.Debug("UpdateGameAsync GameId : " + GameId);
 
+            LastDownloadLevelCompleted = CurrentDownloadLevel = 0;
             CurrentDownloadSize = Progress = 0f;
             OnStatusChanged(UpdaterStatus.UpdateGame, UpdaterSubStatus.Standby);
 
@@ -696,10 +697,10 @@ namespace GameUpdateService.Mocks
                 ShowProgressIndicator = true;
                 ProgressIndicatorPosition = showLevelUpButtonAtPosition;
 
-                // This compares the overall Progress, already shifted by 10, against a 0..80 band
-                // position. With the marker at 20, _LocalProgress 10 gives Progress 18 (not
-                // reached) and 15 gives 22 (reached).
-                if (Progress >= showLevelUpButtonAtPosition)
+                // The overall Progress, less the band's start of 10, is compared with the band
+                // position. With the marker at 20, _LocalProgress 20 gives Progress 26 (not
+                // reached) and 25 gives 30 (reached).
+                if (Progress - 10 >= showLevelUpButtonAtPosition)
                 {
                     if (LastDownloadLevelCompleted == 0)
                     {
