@@ -234,6 +234,7 @@ namespace GameUpdateService.Mocks
         {
             Logger.Instance.Debug("UpdateGameAsync GameId : " + GameId);
 
+            LastDownloadLevelCompleted = CurrentDownloadLevel = 0;
             CurrentDownloadSize = Progress = 0f;
             OnStatusChanged(UpdaterStatus.UpdateGame, UpdaterSubStatus.Standby);
 
@@ -317,6 +318,8 @@ namespace GameUpdateService.Mocks
                 case UpdaterSubStatus.PreProcessing:
                 case UpdaterSubStatus.Download:
                 case UpdaterSubStatus.DownloadPractically:
+                // The level pause of a level update (TimerTick) is still part of the download.
+                case UpdaterSubStatus.AddtionalProcessing when IsLevelUpdatePossibleGameStatus && LastDownloadLevelCompleted == 0:
                     OnStatusChanged(Status, UpdaterSubStatus.Pause);
                     break;
                 case UpdaterSubStatus.StandbyRunApp:
@@ -381,6 +384,7 @@ namespace GameUpdateService.Mocks
                 case UpdaterSubStatus.DownloadPractically:
                 case UpdaterSubStatus.Pause:
                 case UpdaterSubStatus.Decompress:
+                case UpdaterSubStatus.AddtionalProcessing when IsLevelUpdatePossibleGameStatus && LastDownloadLevelCompleted == 0:
                     OnStatusChanged(Status, UpdaterSubStatus.CancelCurrentAction);
                     break;
 
@@ -693,10 +697,10 @@ namespace GameUpdateService.Mocks
                 ShowProgressIndicator = true;
                 ProgressIndicatorPosition = showLevelUpButtonAtPosition;
 
-                // This compares the overall Progress, already shifted by 10, against a 0..80 band
-                // position. With the marker at 20, _LocalProgress 10 gives Progress 18 (not
-                // reached) and 15 gives 22 (reached).
-                if (Progress >= showLevelUpButtonAtPosition)
+                // The overall Progress, less the band's start of 10, is compared with the band
+                // position. With the marker at 20, _LocalProgress 20 gives Progress 26 (not
+                // reached) and 25 gives 30 (reached).
+                if (Progress - 10 >= showLevelUpButtonAtPosition)
                 {
                     if (LastDownloadLevelCompleted == 0)
                     {
@@ -709,11 +713,13 @@ namespace GameUpdateService.Mocks
                         // The level pause holds the tick for DueTime plus five seconds; the timer
                         // is stopped during it so ticks do not pile up, and
                         // LastDownloadLevelCompleted is set to 1 only afterwards, so the pause
-                        // runs once per download.
+                        // runs once per download. A pause or cancel during it leaves the timer
+                        // stopped; a resume starts it again.
                         await Task.Delay(5000);
 
                         LastDownloadLevelCompleted = 1;
-                        _Timer.Start();
+                        if (SubStatus == UpdaterSubStatus.AddtionalProcessing)
+                            _Timer.Start();
                     }
                     else
                     {
