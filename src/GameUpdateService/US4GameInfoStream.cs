@@ -128,10 +128,10 @@ namespace GameUpdateService
         #region Public routine
 
         /// <summary>
-        /// Shared by every instance because it is static. GetGameAsync adds its requests here, and
-        /// each connection's ProcessRequestService loop takes unfinished items from the same list.
+        /// One list per stream, whose replies go into its own GameInfo. GetGameAsync adds its requests
+        /// here, and this stream's ProcessRequestService loop takes unfinished items; both lock it.
         /// </summary>
-        static readonly List<US4Request> Requests = new List<US4Request>();
+        readonly List<US4Request> Requests = new List<US4Request>();
 
 
         // 생성자
@@ -164,7 +164,7 @@ namespace GameUpdateService
 
         /// <summary>
         /// Only the first resolved address is tried. The connect waits 2000 ms, and a timeout is
-        /// raised as socket error 10060. On success the request loop starts without being awaited.
+        /// raised as socket error 10060.
         /// </summary>
         protected bool Connect()
         {
@@ -183,6 +183,7 @@ namespace GameUpdateService
                 IPEndPoint endpoint = new IPEndPoint(ipaddress, _Port);
                 Logger.Instance.Debug($"up4svr connect ip: {ipaddress}");
 
+                _Socket?.Close();
                 _Socket = new Socket(ipaddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
                 IAsyncResult result = _Socket.BeginConnect(endpoint, null, null);
                 // BeginConnect has no timeout of its own, so this wait caps it at 2 seconds. When
@@ -195,10 +196,6 @@ namespace GameUpdateService
                     // in SocketSendReceive does not use it.
                     _Socket.SendTimeout = 1000 *5 ;
                     _Connected = true;
-
-                    // ProcessRequestService is async void and returns at its first await, so
-                    // Connect goes on to return true while the loop keeps draining Requests.
-                    ProcessRequestService();
                 }
                 else
                 {
@@ -498,8 +495,8 @@ namespace GameUpdateService
             if (buffer == null || length < 8 || length > buffer.Length)
                 return null;
 
-            // packetSize is read but never compared with length. Only the bytes actually received
-            // are parsed, so a reply cut short or split across reads is not reassembled.
+            // packetSize is read but never compared with length. SocketSendReceive has already read
+            // on until the whole frame was received.
             int packetSize = BitConverter.ToInt16(buffer, 0);
             ushort packetCommand = (ushort)BitConverter.ToInt16(buffer, 2);
 
@@ -1155,9 +1152,11 @@ namespace GameUpdateService
             {
                 if (_Socket == null || _Socket.Connected == false)
                 {
-                    // The result of Connect is ignored. If it fails, _Socket is null and BeginSend
-                    // throws, which the catch rethrows.
-                    Connect();
+                    // A failed reconnect throws, which ends the request loop through the catch.
+                    if (!Connect())
+                    {
+                        throw new SocketException(10057);
+                    }
                 }
 
                 var result = _Socket.BeginSend(sendBuffer, 0, sendBuffer.Length, SocketFlags.None, null, null);
@@ -1173,10 +1172,9 @@ namespace GameUpdateService
 
                 result.AsyncWaitHandle.Close();
 
-                // A single receive of at most 4096 bytes. A longer reply, or one split across TCP
-                // segments, is cut off and then rejected or misread by Deserialize.
-                var receiveBuffer = new byte[4096];
-                var receiveResult = _Socket.BeginReceive(receiveBuffer, 0, 4096, SocketFlags.None, null, null);
+                // The buffer holds the largest frame the 2-byte size can give.
+                var receiveBuffer = new byte[ushort.MaxValue];
+                var receiveResult = _Socket.BeginReceive(receiveBuffer, 0, receiveBuffer.Length, SocketFlags.None, null, null);
                 if (receiveResult == null)
                 {
                     return false;
@@ -1198,6 +1196,15 @@ namespace GameUpdateService
                 int receivebyte = _Socket.EndReceive(receiveResult);
 
                 receiveResult.AsyncWaitHandle.Close();
+
+                // A reply split across TCP segments is read on until the frame has the size its
+                // first two bytes give, or the peer closes.
+                int received = receivebyte;
+                while (received > 0 && (receivebyte < 2 || receivebyte < BitConverter.ToUInt16(receiveBuffer, 0)))
+                {
+                    received = _Socket.Receive(receiveBuffer, receivebyte, receiveBuffer.Length - receivebyte, SocketFlags.None);
+                    receivebyte += received;
+                }
 
                 var rpack = Deserialize(receiveBuffer, receivebyte);
 
@@ -1240,12 +1247,13 @@ namespace GameUpdateService
             { 
                 if (_Socket == null || _Socket.Connected == false) 
                 { 
-                    // Connecting also starts the loop that carries out the queued requests.
-                    // Without a live socket, nothing would drain them.
+                    // A new connection gets the loop that carries out the queued requests. An
+                    // exception in the loop ends it and closes the connection.
                     if (!Connect())
                     {
                         throw new SocketException(-1);
                     }
+                    ProcessRequestService().ContinueWith(t => Disconnect(), TaskContinuationOptions.OnlyOnFaulted);
                 } 
   
                 var gameInfo = _CurrentGameInfo; 
@@ -1267,13 +1275,15 @@ namespace GameUpdateService
                     new US4Request { Command = WelvelioLuacherToUpdateServerCommands.VersionInfoForwardRequest, GameId = gameId, Guid = uuid }, 
                 }; 
  
-                // List<T> is not thread-safe, and this list is changed here while the request loop
-                // and other callers read it.
-                Requests.AddRange(list); 
+                // List<T> is not thread-safe, and the request loop reads this list from another
+                // thread, so it is changed under its lock.
+                lock (Requests)
+                {
+                    Requests.AddRange(list); 
+                }
  
-                // All is checked over every entry, not only this call's. An unfinished entry from
-                // another Guid keeps this loop waiting.
-                while (Requests.All(p => p.Guid == uuid && p.Completed) == false) 
+                // Only this call's requests are waited for.
+                while (list.All(p => p.Completed) == false) 
                 { 
                     if (token.IsCancellationRequested) 
                     { 
@@ -1281,12 +1291,22 @@ namespace GameUpdateService
                         // and are still sent.
                         token.ThrowIfCancellationRequested(); 
                     } 
+
+                    // The request loop has ended, on an error or on Close, with requests of this
+                    // call left undone.
+                    if (_Connected == false)
+                    {
+                        throw new SocketException(10057);
+                    }
  
                     Thread.Sleep(100); 
                 } 
  
-                var removeItems = Requests.Where(p => p.Guid == uuid && p.Completed).ToList(); 
-                Requests.RemoveAll(p => removeItems.Contains(p)); 
+                lock (Requests)
+                {
+                    var removeItems = Requests.Where(p => p.Guid == uuid && p.Completed).ToList(); 
+                    Requests.RemoveAll(p => removeItems.Contains(p)); 
+                }
  
                 return gameInfo ?? new GameInfo(); 
  
@@ -1294,10 +1314,10 @@ namespace GameUpdateService
         }
 
         /// <summary>
-        /// This drains Requests one item at a time while _Connected is true. Being async void, any
-        /// exception from a send escapes to the synchronization context and can end the process.
+        /// This drains Requests one item at a time while _Connected is true. An exception from a
+        /// send or a reply ends the loop and faults its task, and GetGameAsync then disconnects.
         /// </summary>
-        async void ProcessRequestService()
+        async Task ProcessRequestService()
         {
             while (_Connected)
             {
@@ -1312,11 +1332,18 @@ namespace GameUpdateService
                     }
                 }
               
-                if (Requests.Any(p => p.Completed == false))
+                // GetGameAsync changes the list from other threads, so it is read from a copy taken
+                // under its lock.
+                US4Request[] queue;
+                lock (Requests)
+                {
+                    queue = Requests.ToArray();
+                }
+                if (queue.Any(p => p.Completed == false))
                 {
                     // A request is marked completed even when its method returned false, so
                     // failures count as done. An exception leaves it unfinished and ends the loop.
-                    var req = Requests.FirstOrDefault(p => p.Completed == false);
+                    var req = queue.FirstOrDefault(p => p.Completed == false);
                     if (req != null)
                     {
                         Logger.Instance.Info($"{req.Command} {req.GameId} : start");

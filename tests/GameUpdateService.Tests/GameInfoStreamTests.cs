@@ -36,6 +36,8 @@ namespace GameUpdateService.Tests
         public void GetGameAsyncFillsTheGameFromTheUpdateServer()
         {
             var gameId = "InfoGame" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            // A path long enough that the language reply does not fit in one 4096-byte read.
+            var longPak = "lang/" + new string('k', 5000) + ".pak";
             File.WriteAllLines(Path.Combine(_DataFolder, gameId + ".ini"), new[]
             {
                 "CompanyId=7",
@@ -47,7 +49,7 @@ namespace GameUpdateService.Tests
                 "RepositoryServerAddress=127.0.0.1:27581",
                 "GameLanguageArgument=<game_language_argument use_only=\"off\" format=\"-lang:{0}\"><en-US>english</en-US></game_language_argument>"
                     + "<game_region_argument format=\"-region:{0}\"/><region name=\"Korea\" value=\"KR\" appid=\"A1\"/>",
-                "GameLanguagePak=<game_language_pak type=\"pak\"><en-US>lang/en-US.pak</en-US></game_language_pak>",
+                "GameLanguagePak=<game_language_pak type=\"pak\"><en-US>lang/en-US.pak</en-US><ko-KR>" + longPak + "</ko-KR></game_language_pak>",
                 "GameLevelUpdate=<game_level_update use=\"on\" total=\"2\" format=\"Level{0}\"/>",
                 "InstallerArgs=/S /D=\"{{location}}\""
             });
@@ -68,8 +70,72 @@ namespace GameUpdateService.Tests
             Assert.Equal("english", game.Languages.Single(x => x.Code == "en-US").AlternativeCode);
             Assert.Equal(GameRegionCode.Korea, game.GameRegions.Single(x => x.ClassicRegionCode == "KR").Code);
             Assert.Contains(new KeyValuePair<string, string>("en-US", "lang/en-US.pak"), game.MapInfo[GameInfoKind.LanguagePakInfo]);
+            Assert.Contains(new KeyValuePair<string, string>("ko-KR", longPak), game.MapInfo[GameInfoKind.LanguagePakInfo]);
             Assert.Contains(new KeyValuePair<string, string>("use", "on"), game.MapAttribute[GameInfoKind.LevelUpdateInfo]);
             Assert.Contains(new KeyValuePair<string, string>("total", "2"), game.MapAttribute[GameInfoKind.LevelUpdateInfo]);
+        }
+
+        [Fact]
+        public void TwoCallsOnOneStreamBothFinish()
+        {
+            var gameId = "TwiceGame" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            File.WriteAllLines(Path.Combine(_DataFolder, gameId + ".ini"), new[] { "GlobalVersion=3" });
+            var stream = new US4GameInfoStream(new Game { GameId = gameId }, "127.0.0.1");
+
+            using (var server = Listen(() => new InfoServer(_DataFolder), x => x.Start()))
+            {
+                try
+                {
+                    stream.GetGameAsync(gameId, CancellationToken.None, UpdateInfoType.All).Wait();
+                    var calls = new[] { stream.GetGameAsync(gameId, CancellationToken.None, UpdateInfoType.All), stream.GetGameAsync(gameId, CancellationToken.None, UpdateInfoType.All) };
+                    Assert.True(Task.WaitAll(calls, TimeSpan.FromSeconds(20)), "a call waits for the other's requests");
+                }
+                finally
+                {
+                    stream.Close();
+                }
+            }
+        }
+
+        [Fact]
+        public void TwoStreamsFillTheirOwnGames()
+        {
+            var versions = new[] { 5, 6 };
+            var games = versions.Select(x => new Game { GameId = "OwnGame" + x + Guid.NewGuid().ToString("N").Substring(0, 8) }).ToArray();
+            for (int i = 0; i < games.Length; i++)
+            {
+                File.WriteAllLines(Path.Combine(_DataFolder, games[i].GameId + ".ini"), new[] { "GlobalVersion=" + versions[i], "RepositoryServerAddress=" + games[i].GameId });
+            }
+
+            using (var server = Listen(() => new InfoServer(_DataFolder), x => x.Start()))
+            {
+                Parallel.ForEach(games, game => Load(new US4GameInfoStream(game, "127.0.0.1"), game.GameId));
+            }
+
+            Assert.All(games, game => Assert.Equal(game.GameId, game.RepositoryUrl));
+            Assert.Equal(versions, games.Select(x => x.GlobalVersion));
+        }
+
+        [Fact]
+        public void UnreadableReplyFailsTheCall()
+        {
+            var gameId = "UnreadableGame" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var stream = new US4GameInfoStream(new Game { GameId = gameId }, "127.0.0.1");
+
+            // The release reply carries a string where the version's numbers are.
+            using (var server = Listen(() => new FakeInfoServer(command => Tuple.Create(0,
+                command == (ushort)UpdateServertoWelvelioLuacherCommands.VersionInfoReleaseAcknowledgement ? (object)new GameInfoUpdateAcknowledgement { RepositoryServerAddress = "repo:1" } : null)), x => x.Start()))
+            {
+                try
+                {
+                    var task = stream.GetGameAsync(gameId, CancellationToken.None, UpdateInfoType.All);
+                    Assert.Throws<AggregateException>(() => task.Wait(TimeSpan.FromSeconds(20)));
+                }
+                finally
+                {
+                    stream.Close();
+                }
+            }
         }
 
         [Fact]
