@@ -1245,16 +1245,21 @@ namespace GameUpdateService
         { 
             return new TaskFactory<GameInfo>().StartNew(() => 
             { 
-                if (_Socket == null || _Socket.Connected == false) 
-                { 
-                    // A new connection gets the loop that carries out the queued requests. An
-                    // exception in the loop ends it and closes the connection.
-                    if (!Connect())
-                    {
-                        throw new SocketException(-1);
-                    }
-                    ProcessRequestService().ContinueWith(t => Disconnect(), TaskContinuationOptions.OnlyOnFaulted);
-                } 
+                // Calls made at once connect one after the other, so a stream has one socket and one
+                // request loop.
+                lock (Requests)
+                {
+                    if (_Socket == null || _Socket.Connected == false) 
+                    { 
+                        // A new connection gets the loop that carries out the queued requests. An
+                        // exception in the loop ends it and closes the connection.
+                        if (!Connect())
+                        {
+                            throw new SocketException(-1);
+                        }
+                        ProcessRequestService().ContinueWith(t => Disconnect(), TaskContinuationOptions.OnlyOnFaulted);
+                    } 
+                }
   
                 var gameInfo = _CurrentGameInfo; 
                 var uuid = Guid.NewGuid(); 

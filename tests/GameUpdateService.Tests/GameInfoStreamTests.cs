@@ -76,7 +76,7 @@ namespace GameUpdateService.Tests
         }
 
         [Fact]
-        public void TwoCallsOnOneStreamBothFinish()
+        public async Task TwoCallsOnOneStreamBothFinish()
         {
             var gameId = "TwiceGame" + Guid.NewGuid().ToString("N").Substring(0, 8);
             File.WriteAllLines(Path.Combine(_DataFolder, gameId + ".ini"), new[] { "GlobalVersion=3" });
@@ -86,9 +86,8 @@ namespace GameUpdateService.Tests
             {
                 try
                 {
-                    stream.GetGameAsync(gameId, CancellationToken.None, UpdateInfoType.All).Wait();
-                    var calls = new[] { stream.GetGameAsync(gameId, CancellationToken.None, UpdateInfoType.All), stream.GetGameAsync(gameId, CancellationToken.None, UpdateInfoType.All) };
-                    Assert.True(Task.WaitAll(calls, TimeSpan.FromSeconds(20)), "a call waits for the other's requests");
+                    var calls = Task.WhenAll(stream.GetGameAsync(gameId, CancellationToken.None, UpdateInfoType.All), stream.GetGameAsync(gameId, CancellationToken.None, UpdateInfoType.All));
+                    Assert.Same(calls, await Task.WhenAny(calls, Task.Delay(TimeSpan.FromSeconds(20))));
                 }
                 finally
                 {
@@ -98,7 +97,7 @@ namespace GameUpdateService.Tests
         }
 
         [Fact]
-        public void TwoStreamsFillTheirOwnGames()
+        public async Task TwoStreamsFillTheirOwnGames()
         {
             var versions = new[] { 5, 6 };
             var games = versions.Select(x => new Game { GameId = "OwnGame" + x + Guid.NewGuid().ToString("N").Substring(0, 8) }).ToArray();
@@ -107,9 +106,20 @@ namespace GameUpdateService.Tests
                 File.WriteAllLines(Path.Combine(_DataFolder, games[i].GameId + ".ini"), new[] { "GlobalVersion=" + versions[i], "RepositoryServerAddress=" + games[i].GameId });
             }
 
+            var first = new US4GameInfoStream(games[0], "127.0.0.1");
+
             using (var server = Listen(() => new InfoServer(_DataFolder), x => x.Start()))
             {
-                Parallel.ForEach(games, game => Load(new US4GameInfoStream(game, "127.0.0.1"), game.GameId));
+                try
+                {
+                    // The first stream stays connected, its request loop waiting, while the second loads.
+                    await first.GetGameAsync(games[0].GameId, CancellationToken.None, UpdateInfoType.All);
+                    Load(new US4GameInfoStream(games[1], "127.0.0.1"), games[1].GameId);
+                }
+                finally
+                {
+                    first.Close();
+                }
             }
 
             Assert.All(games, game => Assert.Equal(game.GameId, game.RepositoryUrl));
@@ -166,7 +176,7 @@ namespace GameUpdateService.Tests
         }
 
         /// <summary>
-        /// Loads the game and closes the stream, whose request loop would otherwise go on draining the shared list.
+        /// Loads the game and closes the stream, whose request loop would otherwise go on polling.
         /// </summary>
         private static void Load(US4GameInfoStream stream, string gameId)
         {
