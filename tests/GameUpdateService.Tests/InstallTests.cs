@@ -115,6 +115,7 @@ namespace GameUpdateService.Tests
             await updater.InstallGameAsync();
 
             Assert.Same(completed.Task, await Task.WhenAny(completed.Task, Task.Delay(40000)));
+            Assert.Contains(UpdaterSubStatus.Ready, subStatuses);
             Assert.Contains(UpdaterSubStatus.InstallationComplete, subStatuses);
             Assert.True(RegistryHelper.ExistsRegistry(game.GameId, _RegistryRoot, out var registered));
             Assert.Equal(updater.InstallingPath, registered);
@@ -150,6 +151,15 @@ namespace GameUpdateService.Tests
 
             Assert.Same(failed.Task, await Task.WhenAny(failed.Task, Task.Delay(20000)));
             Assert.Equal(ErrorType.SetupFileError, error.Type);
+
+            // Downloaded but not a program: the failed start ends the install too.
+            updater = NewInstaller(game, Serve(game.GameId, "setup.exe", new byte[10]));
+            var startFailed = new TaskCompletionSource<bool>();
+            updater.StatusChanged += (sender, e) => { if (e.SubStatus == UpdaterSubStatus.ErrorOccured) startFailed.TrySetResult(true); };
+
+            await updater.InstallGameAsync();
+
+            Assert.Same(startFailed.Task, await Task.WhenAny(startFailed.Task, Task.Delay(20000)));
         }
     }
 }

@@ -100,6 +100,7 @@ namespace GameUpdateService.Updaters
                     catch (Exception e)
                     {
                         Logger.Instance.Error(e);
+                        this.OnStatusChanged(this.Status, UpdaterSubStatus.ErrorOccured);
                         psi = null;
                     }
                     break;
@@ -144,6 +145,7 @@ namespace GameUpdateService.Updaters
             catch (Win32Exception e)
             {
                 OnErrorDataEvent(ErrorType.SetupFileError, "SetupFileProcessStartError", 12, filePath, e);
+                this.OnStatusChanged(this.Status, UpdaterSubStatus.ErrorOccured);
                 return;
             }
 
@@ -256,6 +258,7 @@ namespace GameUpdateService.Updaters
             {
                 this._InstallerProcess.Exited -= InstallerProcessExited;
                 this._InstallerProcess.ErrorDataReceived -= InstallerProcess_ErrorDataReceived;
+                this._InstallerProcess.Dispose();
                 this._InstallerProcess = null;
             }
 
@@ -655,7 +658,6 @@ namespace GameUpdateService.Updaters
 
             fl = SetupDownloaderFactory.Creator(Game);
             fl.Init(FullDownloadUrlList, DownloadPath);
-            fl.Start();
 
             fl.InstallStart += () =>
             {
@@ -691,6 +693,7 @@ namespace GameUpdateService.Updaters
                 MoveNextSubStatus();
                 ExecuteGameInstaller(this.FullDownloadUrlList);
             };
+            fl.Start();
         }
 
         protected void InitializeUpdateCondition()

@@ -44,11 +44,12 @@ namespace GameUpdateService.Updaters.SetupFileDownloader
 
             if (errorData.ErrorException != null)
             {
-                int nWin32Error = 0;
+                int nWin32Error = errorData.ErrorCode;
                 var hr = Marshal.GetHRForException(errorData.ErrorException);
                 var winErrorCode = hr & ((1 << 16) - 1);
 
                 Win32ErrorConverter.ConvertWin32ErrorToUpdateError(winErrorCode, ref nWin32Error);
+                errorData.ErrorCode = nWin32Error;
             } 
             InstallError?.Invoke(errorData);
         }

@@ -36,7 +36,6 @@ namespace GameUpdateService.Updaters.SetupFileDownloader
                 DownloadTotalSize = (totalSizes.Values.Sum((x) => x));
                 OnInstallPrepare(DownloadTotalSize);
 
-                _CancellationTokenSource = new CancellationTokenSource();
                 foreach (var url in _FullDownloadUrlList)
                 {
                     if (_CancellationTokenSource.Token.IsCancellationRequested)
@@ -131,6 +130,7 @@ namespace GameUpdateService.Updaters.SetupFileDownloader
         }
         public override void Start()
         {
+            _CancellationTokenSource = new CancellationTokenSource();
             Task.Run(() => GameInstallerDownloadByHttpWebRequestAsync());
         }
         public override void Stop()
@@ -139,6 +139,7 @@ namespace GameUpdateService.Updaters.SetupFileDownloader
         }
         public override void Resume()
         {
+            _CancellationTokenSource = new CancellationTokenSource();
             Task.Run(() => GameInstallerDownloadByHttpWebRequestAsync());
         }
         public override void Pause()
