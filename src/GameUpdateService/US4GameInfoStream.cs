@@ -1251,13 +1251,14 @@ namespace GameUpdateService
                 {
                     if (_Socket == null || _Socket.Connected == false) 
                     { 
-                        // A new connection gets the loop that carries out the queued requests. An
-                        // exception in the loop ends it and closes the connection.
+                        // A new connection gets the loop that carries out the queued requests, on a
+                        // thread of its own so that left-over requests are not sent under this lock.
+                        // An exception in the loop ends it and closes the connection.
                         if (!Connect())
                         {
                             throw new SocketException(-1);
                         }
-                        ProcessRequestService().ContinueWith(t => Disconnect(), TaskContinuationOptions.OnlyOnFaulted);
+                        Task.Run(ProcessRequestService).ContinueWith(t => Disconnect(), TaskContinuationOptions.OnlyOnFaulted);
                     } 
                 }
   
