@@ -141,7 +141,6 @@ namespace GameUpdateService
         {
             // The caller's GameInfo is changed in place. DeleteInfos is reset here, so entries
             // from an earlier parse are dropped each time a stream is built.
-            _CurrentGameInfo = null;
             _CurrentGameInfo = game;
             _CurrentGameInfo.DeleteInfos = new List<DeleteInfo>();
 
@@ -199,7 +198,7 @@ namespace GameUpdateService
                 }
                 else
                 {
-                    throw new SocketException(10060);
+                    throw new SocketException((int)SocketError.TimedOut);
                 }
 
                 return true;
@@ -390,9 +389,6 @@ namespace GameUpdateService
         // Request to Update Server
         private byte[] Serialize(PacketPack pack)
         {
-            // Return to buffer
-            byte[] rebuffer = null;
-
             // The frame is a 2-byte size, then a 2-byte command, then the protobuf body starting
             // at offset 4. The body is written first so its length is known before the header is
             // filled in.
@@ -483,10 +479,8 @@ namespace GameUpdateService
                 ms.Write(preamble, 0, preamble.Length); // command
 
                 Logger.Instance.Debug("data length : " + dataSize);
-                rebuffer = ms.ToArray();
+                return ms.ToArray();
             }
-
-            return rebuffer;
         }
         private PacketPack Deserialize(byte[] buffer, int length)
         {
@@ -498,7 +492,7 @@ namespace GameUpdateService
             // packetSize is read but never compared with length. SocketSendReceive has already read
             // on until the whole frame was received.
             int packetSize = BitConverter.ToInt16(buffer, 0);
-            ushort packetCommand = (ushort)BitConverter.ToInt16(buffer, 2);
+            ushort packetCommand = BitConverter.ToUInt16(buffer, 2);
 
             // 데이터를 구현하기전 예외처리 - 예외만 처리하기로 결정
             int checksum = BitConverter.ToInt32(buffer, 4);
@@ -924,9 +918,9 @@ namespace GameUpdateService
                                 {
                                     // int.Parse throws on empty or non-numeric text. Duplicate ids
                                     // are stored once.
-                                    int result = int.Parse(reader.ReadString());
-                                    if (_CurrentGameInfo.TestInfo.AlternativeRoleIds.Contains(result) == false)
-                                        _CurrentGameInfo.TestInfo.AlternativeRoleIds.Add(result);
+                                    int roleId = int.Parse(reader.ReadString());
+                                    if (_CurrentGameInfo.TestInfo.AlternativeRoleIds.Contains(roleId) == false)
+                                        _CurrentGameInfo.TestInfo.AlternativeRoleIds.Add(roleId);
                                 }
                                 continue;
 
@@ -1123,11 +1117,11 @@ namespace GameUpdateService
         }
 
 
-        private bool GetVersionInfoReleaseRequest(string gameKey)
+        private bool GetVersionInfoReleaseRequest(string gameId)
         {
             var request = new VersionInfoReleaseRequest()
             {
-                GameId = gameKey
+                GameId = gameId
             };
 
             var pack = PacketPack.Factory<VersionInfoReleaseRequest>(
@@ -1155,7 +1149,7 @@ namespace GameUpdateService
                     // A failed reconnect throws, which ends the request loop through the catch.
                     if (!Connect())
                     {
-                        throw new SocketException(10057);
+                        throw new SocketException((int)SocketError.NotConnected);
                     }
                 }
 
@@ -1219,11 +1213,11 @@ namespace GameUpdateService
             return true;
         }
 
-        private bool GetLanguage(string gameKey)
+        private bool GetLanguage(string gameId)
         {
             var request = new GameInfoLanguageRequest()
             {
-                GameId = gameKey
+                GameId = gameId
             };
 
             var pack = PacketPack.Factory<GameInfoLanguageRequest>(
@@ -1302,7 +1296,7 @@ namespace GameUpdateService
                     // call left undone.
                     if (_Connected == false)
                     {
-                        throw new SocketException(10057);
+                        throw new SocketException((int)SocketError.NotConnected);
                     }
  
                     Thread.Sleep(100); 
