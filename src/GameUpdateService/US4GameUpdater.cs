@@ -49,8 +49,8 @@ namespace GameUpdateService
         protected bool UpdateVersionInfoFile(VersionInfoProperties versioninfo)
         {
             var filePath = Path.Combine(InstallPath, $"VersionInfo_{Game.GameId}.ini");
-            FileInfo versioninfoPath = new FileInfo(filePath);
-            if (!versioninfoPath.Exists)
+            FileInfo versionInfoFile = new FileInfo(filePath);
+            if (!versionInfoFile.Exists)
                 if (!DirectoryHelper.CreateDirectoryWithFile(filePath))
                     return false;
 
@@ -384,9 +384,9 @@ namespace GameUpdateService
         {
             try
             {
-                var getDirectoryies = Directory.GetDirectories(directory);
+                var directories = Directory.GetDirectories(directory);
 
-                foreach (var dirEach in getDirectoryies)
+                foreach (var dirEach in directories)
                 {
                     if (!string.IsNullOrEmpty(withoutString))
                     {
@@ -421,8 +421,8 @@ namespace GameUpdateService
         {
             bool needsUpdate = false;
             var filePath = Path.Combine(InstallPath, $"VersionInfo_{Game.GameId}.ini");
-            FileInfo versioninfoPath = new FileInfo(filePath);
-            if (!versioninfoPath.Exists)
+            FileInfo versionInfoFile = new FileInfo(filePath);
+            if (!versionInfoFile.Exists)
                 if (!UpdateVersionInfoFile(new VersionInfoProperties()))
                     return Task.FromResult(false);
 

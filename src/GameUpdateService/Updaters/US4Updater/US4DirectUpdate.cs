@@ -47,7 +47,7 @@ namespace GameUpdateService.Updaters.US4Updater
         }
         protected async Task<bool> MakeUpdatePatchFileList(UpdateInfo patchInfo, CancellationToken token)
         {
-            Task[] pTasks = new Task[1];
+            Task[] pTasks = new Task[MAX_MAKE_UPDATE_LIST_TASK_SIZE];
 
             var newFileInfoList = patchInfo.NewFileInfoMap.GetList();
             try
@@ -57,7 +57,7 @@ namespace GameUpdateService.Updaters.US4Updater
 
                 ConcurrentQueue<KeyValuePair<string, FileInfo>> fileInfoQueue = new ConcurrentQueue<KeyValuePair<string, FileInfo>>(newFileInfoList);
                 Object locker = new object();
-                for (var index = 0; index < 1; index++)
+                for (var index = 0; index < MAX_MAKE_UPDATE_LIST_TASK_SIZE; index++)
                 {
                     pTasks[index] = Task.Run(() =>
                     {
@@ -103,7 +103,7 @@ namespace GameUpdateService.Updaters.US4Updater
                                 }
                             });
 
-                            if (ShouldUpdate(fileInfo))
+                            if (IsUpToDate(fileInfo))
                             {
                                 addpatchList = false;
                                 OnEqualFileDetected(newPatchInfo);

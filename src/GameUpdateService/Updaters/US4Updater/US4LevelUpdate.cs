@@ -51,7 +51,7 @@ namespace GameUpdateService.Updaters.US4Updater
                 {
                     _DownloadTotalSize += pInfo.FileSize;
 
-                    if (Convert.ToInt32(fInfo.Value.FileLevel) == 1) //fileInfoMap의 Level이 1일 경우 FirstLevelSize에 add
+                    if (fInfo.Value.FileLevel == 1) //fileInfoMap의 Level이 1일 경우 FirstLevelSize에 add
                     {
                         _FirstLevelSize += pInfo.FileSize;
                     }
@@ -67,7 +67,7 @@ namespace GameUpdateService.Updaters.US4Updater
             _CurrentDownloadSize += patchInfo.FileSize;
         }
 
-        protected override bool ShouldUpdate(FileInfo fInfo)
+        protected override bool IsUpToDate(FileInfo fInfo)
         {
             // 로컬 레벨은 항상 파일 레벨보다 같거나 커야하며, 단계에 포함된 데이터는 바이패스처리 한다.
             if (_LocalLevel >= fInfo.FileLevel)
@@ -75,7 +75,7 @@ namespace GameUpdateService.Updaters.US4Updater
                 return true;
             }
 
-            return base.ShouldUpdate(fInfo);
+            return base.IsUpToDate(fInfo);
         }
 
         protected override async Task<bool> DownloadUpdateFilesAsync(string localPatchFolderPath)

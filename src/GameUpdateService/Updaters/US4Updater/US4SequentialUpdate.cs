@@ -82,21 +82,21 @@ namespace GameUpdateService.Updaters.US4Updater
                         //업데이트를 추가한다.
                         var key = patchInfoMapList[i].Key;
 
-                        if (patchInfo.NewFileInfoMap.Find(key, out var fileInfoMap) != FileInfoMapError.None)
+                        if (patchInfo.NewFileInfoMap.Find(key, out var fileInfo) != FileInfoMapError.None)
                         {
                             OnUpdateError(new UpdateErrorData() { ErrorCode = (int)NCUpdaterError.MakePatchInfoError, DetailErrorMsg = $"MS_{key}" });
                             return false;
                         }
 
                         // 현재 버전과 바로 직전 글로벌 버전이 같고, 최우선 패치 와 같은 파일들은 제거한다.
-                        if (count == 1 && ShouldUpdate(fileInfoMap))
+                        if (count == 1 && IsUpToDate(fileInfo))
                         {
                             i++;
                             continue;
                         }
 
-                        UpdateFileInfo uFileInfo = new UpdateFileInfo(fileInfoMap, pInfo, UpdateFileType.Direct, _RepositoryAddress, _Game.GameId, this._PatchInfo.NewGlobalVersion);
-                        patchInfo.UpdateInfoMap[1].Add(uFileInfo);
+                        UpdateFileInfo uFileInfo = new UpdateFileInfo(fileInfo, pInfo, UpdateFileType.Direct, _RepositoryAddress, _Game.GameId, this._PatchInfo.NewGlobalVersion);
+                        patchInfo.UpdateInfoMap[DefaultUpdaterLevelKey].Add(uFileInfo);
                     }
                     else if (pInfo.UpdateType == UpdateFileLevel.HalfOfGarlic)
                     {
@@ -110,21 +110,21 @@ namespace GameUpdateService.Updaters.US4Updater
 
                         var fInfoKey = patchInfoMapList[i].Key;
 
-                        if (patchInfo.NewFileInfoMap.Find(fInfoKey, out var fileInfoMap) != FileInfoMapError.None)
+                        if (patchInfo.NewFileInfoMap.Find(fInfoKey, out var fileInfo) != FileInfoMapError.None)
                         {
                             OnUpdateError(new UpdateErrorData() { ErrorCode = (int)NCUpdaterError.MakePatchInfoError, DetailErrorMsg = $"MF3_{fInfoKey}" });
                             return false;
                         }
 
                         // 현재 버전과 바로 직전 글로벌 버전이 같고, 최우선 패치 와 같은 파일들은 제거한다.
-                        if (count == 1 && ShouldUpdate(fileInfoMap))
+                        if (count == 1 && IsUpToDate(fileInfo))
                         {
                             i++;
                             continue;
                         }
 
-                        UpdateFileInfo uFileInfo = new UpdateFileInfo(fileInfoMap, newPInfo, UpdateFileType.Changed, _RepositoryAddress, _Game.GameId, this._PatchInfo.NewGlobalVersion);
-                        patchInfo.UpdateInfoMap[1].Add(uFileInfo);
+                        UpdateFileInfo uFileInfo = new UpdateFileInfo(fileInfo, newPInfo, UpdateFileType.Changed, _RepositoryAddress, _Game.GameId, this._PatchInfo.NewGlobalVersion);
+                        patchInfo.UpdateInfoMap[DefaultUpdaterLevelKey].Add(uFileInfo);
                     }
 
                     i++;

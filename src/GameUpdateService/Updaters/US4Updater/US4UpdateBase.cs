@@ -100,9 +100,6 @@ namespace GameUpdateService.Updaters.US4Updater
         {
             Stop();
 
-            var errorCode = errorData.ErrorCode;
-            var detailMsg = errorData.DetailErrorMsg;
-
             if (errorData.ErrorException != null)
             {
                 var winError = 0;
@@ -111,7 +108,6 @@ namespace GameUpdateService.Updaters.US4Updater
 
                 //Win32 Error를 Result코드로 변환
                 Win32ErrorConverter.ConvertWin32ErrorToUpdateError(win32ErrorCode, ref winError);
-                var morePlz = $"{errorData.DetailErrorMsg} ({win32ErrorCode})"; // for 원인 파악
             }
 
             UpdateError?.Invoke(errorData);

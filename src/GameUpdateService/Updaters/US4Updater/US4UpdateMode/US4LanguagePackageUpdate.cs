@@ -37,7 +37,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
 
         protected async Task<bool> MakeUpdatePatchFileList(UpdateInfo patchInfo, CancellationToken token)
         {
-            Task[] updateTask = new Task[1];
+            Task[] updateTask = new Task[MAX_MAKE_UPDATE_LIST_TASK_SIZE];
             var newFileInfoList = patchInfo.NewFileInfoMap.GetList();
             try
             {
@@ -50,7 +50,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
                 ConcurrentQueue<KeyValuePair<string, FileInfo>> fileInfoQueue = new ConcurrentQueue<KeyValuePair<string, FileInfo>>(newFileInfoList);
                 object lockObject = new object();
 
-                for (int i = 0; i < 1; i++)
+                for (int i = 0; i < MAX_MAKE_UPDATE_LIST_TASK_SIZE; i++)
                 {
                     updateTask[i] = Task.Run(() =>
                     {
@@ -73,11 +73,11 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
                                 int fileLevel = fileInfo.FileLevel == 0 ? 1 : fileInfo.FileLevel;
                                 bool isPatchRequired = true;
 
-                                if (patchInfo.NewPatchInfoMap.Find(fileInfo.FileName, out PatchInfo oldPatchInfo) != FileInfoMapError.None)
+                                if (patchInfo.NewPatchInfoMap.Find(fileInfo.FileName, out PatchInfo newPatchInfo) != FileInfoMapError.None)
                                 {
                                     OnUpdateError(new UpdateErrorData
                                     {
-                                        ErrorCode = 11,
+                                        ErrorCode = (int)UpdateErrorCode.Patch_OutOfDiskCapacity,
                                         DetailErrorMsg = "MF_" + fileInfo.FileName
                                     });
 
@@ -92,10 +92,10 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
                                     Params = new object[]{(float)Math.Truncate(tempPreparationPercentage), (double)checkTotalSize, (double)fileInfo.FileSize}
                                 }); //updateProgress, totalFileSize, currentFileSize
 
-                                if (ShouldUpdate(fileInfo))
+                                if (IsUpToDate(fileInfo))
                                 {
                                     isPatchRequired = false;
-                                    OnEqualFileDetected(oldPatchInfo);
+                                    OnEqualFileDetected(newPatchInfo);
                                 }
 
                                 if (isPatchRequired)
@@ -107,8 +107,8 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
                                             patchInfo.UpdateInfoMap.Add(fileLevel, new System.Collections.Generic.List<UpdateFileInfo>());
                                         }
                                     }
-                                    UpdateFileInfo updateFilelist = new UpdateFileInfo(fileInfo, oldPatchInfo, UpdateFileType.Default, _RepositoryAddress, _Game.GameId, _PatchInfo.NewGlobalVersion);
-                                    patchInfo.UpdateInfoMap[fileLevel].Add(updateFilelist);
+                                    UpdateFileInfo updateFileInfo = new UpdateFileInfo(fileInfo, newPatchInfo, UpdateFileType.Default, _RepositoryAddress, _Game.GameId, _PatchInfo.NewGlobalVersion);
+                                    patchInfo.UpdateInfoMap[fileLevel].Add(updateFileInfo);
                                 }
                             }
                         }

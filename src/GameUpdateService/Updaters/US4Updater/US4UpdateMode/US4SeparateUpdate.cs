@@ -38,8 +38,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
                 return false;
             }
 
-            var totalDownloadSize = _PatchInfo.UpdateInfoMap.Values.SelectMany(x => x).Sum(z => z.DownloadFileSize);
-            _DownloadTotalSize = Convert.ToInt64(totalDownloadSize);
+            _DownloadTotalSize = _PatchInfo.UpdateInfoMap.Values.SelectMany(x => x).Sum(z => z.DownloadFileSize);
             OnUpdatePrepare(_DownloadTotalSize);
 
             if (!await DownloadUpdateFilesAsync(downlodPatchPath))
@@ -80,10 +79,10 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
         {
             try
             {
-                int currentGlobalVersion = 0;
-                int totalGlobalVersion = _Game.DownloadIndex;
+                int fileIndex = 0;
+                int downloadIndex = _Game.DownloadIndex;
 
-                if (totalGlobalVersion > 0)
+                if (downloadIndex > 0)
                 {
                     List<KeyValuePair<string, PatchInfo>> updateFiles = patchInfo.NewPatchInfoMap.GetList().FindAll(x => x.Value.UpdateType == UpdateFileLevel.Core
                                                                                                                    || x.Value.UpdateType == UpdateFileLevel.Separate);
@@ -108,24 +107,22 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
                         }
                     }
 
-                    int updateMode = 1;
-
-                    while (currentGlobalVersion < totalGlobalVersion)
+                    while (fileIndex < downloadIndex)
                     {
                         if (token.IsCancellationRequested)
                         {
                             token.ThrowIfCancellationRequested();
                         }
-                        PatchInfo updateData = sortedUpdateFiles[currentGlobalVersion];
+                        PatchInfo updateData = sortedUpdateFiles[fileIndex];
 
-                        if (!patchInfo.UpdateInfoMap.ContainsKey(updateMode))
+                        if (!patchInfo.UpdateInfoMap.ContainsKey(DefaultUpdaterLevelKey))
                         {
-                            patchInfo.UpdateInfoMap.Add(updateMode, new List<UpdateFileInfo>());
+                            patchInfo.UpdateInfoMap.Add(DefaultUpdaterLevelKey, new List<UpdateFileInfo>());
                         }
 
-                        UpdateFileInfo updateFilelist = new UpdateFileInfo(null, updateData, UpdateFileType.Default, _RepositoryAddress, _Game.GameId, _PatchInfo.NewGlobalVersion);
-                        patchInfo.UpdateInfoMap[1].Add(updateFilelist);
-                        currentGlobalVersion++;
+                        UpdateFileInfo updateFileInfo = new UpdateFileInfo(null, updateData, UpdateFileType.Default, _RepositoryAddress, _Game.GameId, _PatchInfo.NewGlobalVersion);
+                        patchInfo.UpdateInfoMap[DefaultUpdaterLevelKey].Add(updateFileInfo);
+                        fileIndex++;
                     }
                 }
             }
@@ -150,7 +147,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
             {
                 if (null != _PatchInfo)
                 {
-                    foreach (UpdateFileInfo fileInfo in _PatchInfo.UpdateInfoMap[1])
+                    foreach (UpdateFileInfo fileInfo in _PatchInfo.UpdateInfoMap[DefaultUpdaterLevelKey])
                     {
                         if (_CancellationTokenSource.Token.IsCancellationRequested)
                         {

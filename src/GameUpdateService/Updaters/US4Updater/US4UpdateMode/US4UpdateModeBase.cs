@@ -238,7 +238,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
                 {
                     return false;
                 }
-                await Task.Run(() => RemoveUpdateFilesAsync());
+                await Task.Run(() => RemoveUpdateFiles());
                 CopyFileInfoMap(_RemoteGlobalVersion);
             }
             else
@@ -261,7 +261,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
                         return false;
                     }
 
-                    await Task.Run(() => RemoveUpdateFilesAsync());
+                    await Task.Run(() => RemoveUpdateFiles());
 
                     // The version file and map are written after each step except the last. The
                     // final step's version is written elsewhere after AfterUpdateCycleAsync.
@@ -297,7 +297,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
             _DownloadTotalSize += updateInfo.Sum(z => z.DownloadFileSize);
         }
 
-        private void RemoveUpdateFilesAsync()
+        private void RemoveUpdateFiles()
         {
             if (_PatchInfo != null)
             {
@@ -387,7 +387,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
                     KeyValuePair<string, FileInfo> changedInfo = list[i];
                     FileInfo fileInfo;
                     // Files that are in the old map but not the new one become Removed entries
-                    // under level key 1, which RemoveUpdateFilesAsync later deletes.
+                    // under level key 1, which RemoveUpdateFiles later deletes.
                     if (patchInfo.NewFileInfoMap.Find(changedInfo.Key, out fileInfo) == FileInfoMapError.NullValueError)
                     {
                         // only File type
@@ -565,7 +565,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
             OnUpdateProgress(downloadProgress, _CurrentDownloadSize);
         }
 
-        protected virtual bool ShouldUpdate(FileInfo fInfo)
+        protected virtual bool IsUpToDate(FileInfo fInfo)
         {
             string fileFullPath = Path.Combine(_InstallPath ?? "", fInfo.FileName);
             if (!File.Exists(fileFullPath))
@@ -613,8 +613,8 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
             // the digit count. For example ".z03" gives 2 digits and index 3.
             if (IsCompressedSplit())
             {
-                int lastIndex = fileExt.Length - 2;
-                int index = Convert.ToInt32(changedInfo.DestinationFilePath.Substring(changedInfo.DestinationFilePath.Length - lastIndex, lastIndex));
+                int digitCount = fileExt.Length - 2;
+                int index = Convert.ToInt32(changedInfo.DestinationFilePath.Substring(changedInfo.DestinationFilePath.Length - digitCount, digitCount));
 
                 //if last split zip file, we use last file for decompressed. because decompressed function merges files automatically.
                 if (index != changedInfo.CompressedCount)
@@ -661,8 +661,8 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
                 // VcDiffHelper.Decode writes.
                 var deltaDecodedFilePath = localPatchFolderPath + "Patch\\" + changedInfo.DestinationFilePath.Replace(fileExt, "");
                 FileInfo oldFileVersionInfo;
-                var function = _PatchInfo.OldFileInfoMap.Find(changedInfo.FileName, out oldFileVersionInfo);
-                if (function != FileInfoMapError.None)
+                var findResult = _PatchInfo.OldFileInfoMap.Find(changedInfo.FileName, out oldFileVersionInfo);
+                if (findResult != FileInfoMapError.None)
                 {
                     OnUpdateError(new UpdateErrorData { ErrorCode = 11, DetailErrorMsg = "DO_" + changedInfo.FileName });
                 }
@@ -828,7 +828,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
                 var totalSize = _PatchInfo.GetRecoverList().Sum(z => z.DownloadFileSize);
                 // This overwrites the update total, so progress from here on is measured against
                 // recovery bytes only.
-                _DownloadTotalSize = Convert.ToInt64(totalSize);
+                _DownloadTotalSize = totalSize;
 
                 if (_DownloadTotalSize > 0)
                 {
@@ -884,7 +884,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
                         OnRecoverCheckProgressEvent(progress, 0);
                     }
                     KeyValuePair<string, FileInfo> item = changedList[i];
-                    bool check = false;
+                    bool needsRecovery = false;
 
                     // Files in the language package exclusion list are skipped, so they are never
                     // restored from the game's map.
@@ -896,19 +896,19 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
 
                     if (!File.Exists(_InstallPath + "\\" + item.Value.FileName))
                     {
-                        check = true;
+                        needsRecovery = true;
                     }
                     else
                     {
                         System.IO.FileInfo fi = new System.IO.FileInfo(_InstallPath + "\\" + item.Value.FileName);
                         if (fi.Length != item.Value.FileSize)
                         {
-                            check = true;
+                            needsRecovery = true;
                         }
                     }
 
                     PatchInfo tempPatchInfo;
-                    if (check
+                    if (needsRecovery
                         && _PatchInfo.NewPatchInfoMap.Find(item.Value.FileName, out tempPatchInfo) == FileInfoMapError.None)
                     {
                         var repairInfo = new UpdateFileInfo(item.Value, tempPatchInfo,
