@@ -209,9 +209,8 @@ namespace GameUpdateService.Helpers
                         BindIPEndPoint endPointdelegate = null;
                         endPointdelegate = (servicePoint, remoteEndPoint, retryCount) =>
                         {
-                            var sp = servicePoint;
-                            sp.BindIPEndPointDelegate = (BindIPEndPoint)
-                                    Delegate.Remove(sp.BindIPEndPointDelegate, endPointdelegate);
+                            servicePoint.BindIPEndPointDelegate = (BindIPEndPoint)
+                                    Delegate.Remove(servicePoint.BindIPEndPointDelegate, endPointdelegate);
                             // Records the remote endpoint for the error report; returning null
                             // lets the system pick the local endpoint.
                             endPointIp = remoteEndPoint.ToString();

@@ -43,9 +43,9 @@ namespace GameUpdateService.Updaters
             this.CommonEvent?.Invoke(this, what);
         }
         
-        protected virtual void OnErrorDataEvent(ErrorData datas)
+        protected virtual void OnErrorDataEvent(ErrorData errorData)
         {
-            this.ErrorDataEvent?.Invoke(this, datas);
+            this.ErrorDataEvent?.Invoke(this, errorData);
         }
 
         protected virtual void OnStatusChanged(StatusChangedArgs args)
@@ -71,7 +71,7 @@ namespace GameUpdateService.Updaters
         public Game Game
         {
             get => this._Game;
-            set => this._Game = value ?? throw new ArgumentNullException($"{nameof(value)}");
+            set => this._Game = value ?? throw new ArgumentNullException(nameof(value));
         }
 
         private UpdaterStatus _Status;

@@ -40,7 +40,7 @@ namespace GameUpdateService.Updaters
         private Thread _CheckGameInstallThread;
         private Process _InstallerProcess;
 
-        protected ISetupFileDownloader fl = null;
+        protected ISetupFileDownloader _SetupFileDownloader = null;
 
         protected WindowsGameUpdater(Game game)
         {
@@ -412,7 +412,7 @@ namespace GameUpdateService.Updaters
                 return;
             }
 
-            int buffer = (int)this.SubStatus;
+            int subIntValue = (int)this.SubStatus;
 
             switch (this.SubStatus)
             {
@@ -429,8 +429,8 @@ namespace GameUpdateService.Updaters
                 case UpdaterSubStatus.Ready:
                 case UpdaterSubStatus.UpdateStarted:
                 case UpdaterSubStatus.Downloading:
-                    buffer++;
-                    this.SubStatus = (UpdaterSubStatus)Enum.Parse(typeof(UpdaterSubStatus), buffer.ToString());
+                    subIntValue++;
+                    this.SubStatus = (UpdaterSubStatus)subIntValue;
                     break;
 
                 case UpdaterSubStatus.SetupFileMoved:
@@ -531,7 +531,7 @@ namespace GameUpdateService.Updaters
         {
             this.IsPreparingWork = true;
             this.ShowProgressIndicator = false;
-            fl?.Stop();
+            _SetupFileDownloader?.Stop();
 
             return Task.CompletedTask;
         }
@@ -543,7 +543,7 @@ namespace GameUpdateService.Updaters
         public override Task ResumeCurrentActionAsync()
         {
             this.IsPreparingWork = true;
-            fl?.Resume();
+            _SetupFileDownloader?.Resume();
 
             return Task.CompletedTask;
         }
@@ -575,7 +575,7 @@ namespace GameUpdateService.Updaters
             this.Progress = 0;
             this.OnStatusChanged(UpdaterStatus.None, UpdaterSubStatus.Canceling);
             
-            fl?.Stop();
+            _SetupFileDownloader?.Stop();
 
             ShowProgressIndicator = false;
 
@@ -656,44 +656,44 @@ namespace GameUpdateService.Updaters
 
             this.InstallerExecutionFilePath = Path.GetFileName(setupFilePath);
 
-            fl = SetupDownloaderFactory.Creator(Game);
-            fl.Init(FullDownloadUrlList, DownloadPath);
+            _SetupFileDownloader = SetupDownloaderFactory.Creator(Game);
+            _SetupFileDownloader.Init(FullDownloadUrlList, DownloadPath);
 
-            fl.InstallStart += () =>
+            _SetupFileDownloader.InstallStart += () =>
             {
                 this.OnStatusChanged(UpdaterStatus.install, UpdaterSubStatus.Ready);
             };
 
-            fl.InstallPrepare += (sirDownload) =>
+            _SetupFileDownloader.InstallPrepare += (downloadSize) =>
             {
-                DownloadTotalSize = sirDownload;
+                DownloadTotalSize = downloadSize;
                 OnStatusChanged(this.Status, UpdaterSubStatus.Prepare);
             };
 
-            fl.InstallStop += () =>
+            _SetupFileDownloader.InstallStop += () =>
             {
                 OnStatusChanged(this.Status, UpdaterSubStatus.Error, true);
             };
-            fl.InstallProgress += (progress, downloadSize) =>
+            _SetupFileDownloader.InstallProgress += (progress, downloadSize) =>
             {
                 this.CurrentDownloadSize = downloadSize;
                 Progress = progress;
             };
 
-            fl.InstallError += (updateErrorData) =>
+            _SetupFileDownloader.InstallError += (updateErrorData) =>
             {
                 OnErrorDataEvent(ErrorType.SetupFileError, "SetupFileDownloaderError", updateErrorData.ErrorCode, updateErrorData.DetailErrorMsg ,null, updateErrorData);
                 Progress = 0;
                 OnStatusChanged(this.Status, UpdaterSubStatus.ErrorOccured);
             };
-            fl.InstallComplete += () =>
+            _SetupFileDownloader.InstallComplete += () =>
             {
-                fl = null;
+                _SetupFileDownloader = null;
                 OnStatusChanged(this.Status, UpdaterSubStatus.SetupFileMoved);
                 MoveNextSubStatus();
                 ExecuteGameInstaller(this.FullDownloadUrlList);
             };
-            fl.Start();
+            _SetupFileDownloader.Start();
         }
 
         protected void InitializeUpdateCondition()

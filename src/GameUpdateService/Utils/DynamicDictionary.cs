@@ -105,7 +105,7 @@ namespace GameUpdateService.Utils
         public IDictionary<string, string> AsDictionary()
         {
             // Values are flattened to their ToString text; a null value stays null.
-            return _dictionary.ToDictionary(x => x.Key, x => (string)x.Value?.ToString());
+            return _dictionary.ToDictionary(x => x.Key, x => x.Value?.ToString());
         }
 
         /// <summary>

@@ -44,12 +44,12 @@ namespace GameUpdateService.Updaters.SetupFileDownloader
 
             if (errorData.ErrorException != null)
             {
-                int nWin32Error = errorData.ErrorCode;
+                int errorCode = errorData.ErrorCode;
                 var hr = Marshal.GetHRForException(errorData.ErrorException);
                 var winErrorCode = hr & ((1 << 16) - 1);
 
-                Win32ErrorConverter.ConvertWin32ErrorToUpdateError(winErrorCode, ref nWin32Error);
-                errorData.ErrorCode = nWin32Error;
+                Win32ErrorConverter.ConvertWin32ErrorToUpdateError(winErrorCode, ref errorCode);
+                errorData.ErrorCode = errorCode;
             } 
             InstallError?.Invoke(errorData);
         }

@@ -77,8 +77,7 @@ namespace GameUpdateService.Updaters.SetupFileDownloader
             GridDownload.OnJobError += OnGridDown_JobError;
             GridDownload.OnJobRequestResume += OnGridDown_JobRequestResume;
 
-            string AccountName = this._KamuseAccountName;
-            GridDownload.CreateJob(ref _CurrentKamuseJob, "", AccountName);
+            GridDownload.CreateJob(ref _CurrentKamuseJob, "", this._KamuseAccountName);
             
             foreach (var url in this._FullDownloadUrlList)
             {
