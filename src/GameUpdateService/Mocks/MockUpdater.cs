@@ -130,7 +130,7 @@ namespace GameUpdateService.Mocks
                     // Moves to the next enum value by number, so this relies on Standby,
                     // PrepareInstall, PrepareUpdate, PreProcessing and Download being declared
                     // consecutively.
-                    SubStatus = (UpdaterSubStatus) Enum.Parse(typeof (UpdaterSubStatus), subIntValue.ToString());
+                    SubStatus = (UpdaterSubStatus) subIntValue;
                     break;
 
                 case UpdaterSubStatus.Decompress:
@@ -688,11 +688,11 @@ namespace GameUpdateService.Mocks
             if (IsLevelUpdatePossibleGameStatus && Status == UpdaterStatus.UpdateGame)
             {
                 var totalSize = EachLevelSize.Sum(p => p.Value);
-                var lastLevelItem = EachLevelSize.FirstOrDefault(p => p.Key == 1);
+                var firstLevelItem = EachLevelSize.FirstOrDefault(p => p.Key == 1);
                 // Marker position in percent of the 80-point download band, from level 1's share
                 // of the total. Aion example: four levels of 314573 bytes, so 314573 / 1258292 *
                 // 80 = 20. A missing level 1 puts the marker at 0.
-                var showLevelUpButtonAtPosition = Convert.ToDouble(lastLevelItem.Key == 0 ? 0 : lastLevelItem.Value) / totalSize * 80;
+                var showLevelUpButtonAtPosition = Convert.ToDouble(firstLevelItem.Key == 0 ? 0 : firstLevelItem.Value) / totalSize * 80;
 
                 ShowProgressIndicator = true;
                 ProgressIndicatorPosition = showLevelUpButtonAtPosition;

@@ -7,10 +7,10 @@ namespace GameUpdateService.Updaters.Lineage1
     /// </summary>
     internal interface IL1Subscriber
     {
-        void OnStarted(FileCountUpdateStarted obj);
+        void OnStarted(FileCountUpdateStarted started);
 
-        void OnProgress(FileCountReporter obj);
+        void OnProgress(FileCountReporter reporter);
 
-        void OnCompleted(L1UpdateResult obj);
+        void OnCompleted(L1UpdateResult completed);
     }
 }

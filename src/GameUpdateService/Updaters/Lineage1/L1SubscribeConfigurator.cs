@@ -4,7 +4,7 @@ namespace GameUpdateService.Updaters.Lineage1
 {
     internal class L1SubscribeConfigurator
     {
-        internal IDictionary<L1UpdatePhase, IL1Subscriber> Subscriber { get; } =
+        internal IDictionary<L1UpdatePhase, IL1Subscriber> Subscribers { get; } =
             new Dictionary<L1UpdatePhase, IL1Subscriber>();
 
         /// <summary>
@@ -12,14 +12,14 @@ namespace GameUpdateService.Updaters.Lineage1
         /// </summary>
         public void AddStateHandler(L1UpdatePhase phase, IL1Subscriber subscriber)
         {
-            if (Subscriber.ContainsKey(phase))
+            if (Subscribers.ContainsKey(phase))
             {
-                Subscriber[phase] = subscriber;
+                Subscribers[phase] = subscriber;
 
                 return;
             }
 
-            Subscriber.Add(phase, subscriber);
+            Subscribers.Add(phase, subscriber);
         }
 
         /// <summary>
@@ -27,7 +27,7 @@ namespace GameUpdateService.Updaters.Lineage1
         /// </summary>
         public IL1SubscribeProvider Build()
         {
-            return new L1SubscribeProvider(Subscriber);
+            return new L1SubscribeProvider(Subscribers);
         }
     }
 }

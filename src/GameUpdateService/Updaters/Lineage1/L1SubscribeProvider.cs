@@ -6,9 +6,9 @@ namespace GameUpdateService.Updaters.Lineage1
     {
         private readonly IDictionary<L1UpdatePhase, IL1Subscriber> _Subscribers;
 
-        public L1SubscribeProvider(IDictionary<L1UpdatePhase, IL1Subscriber> subscriber)
+        public L1SubscribeProvider(IDictionary<L1UpdatePhase, IL1Subscriber> subscribers)
         {
-            _Subscribers = subscriber;
+            _Subscribers = subscribers;
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace GameUpdateService.Updaters.Lineage1
 
         private IL1UpdateState _UpdateState;
 
-        private IL1SubscribeProvider _L1SubscribeOptions;
+        private IL1SubscribeProvider _SubscribeProvider;
 
         private readonly L1IntervalInvoker _ProgressLogger;
 
@@ -126,7 +126,7 @@ namespace GameUpdateService.Updaters.Lineage1
             InitializeUpdateState(isRecovery);
 
             // Subscribers are built before the start so early events find them.
-            _L1SubscribeOptions = subscribeConfigurator.Build();
+            _SubscribeProvider = subscribeConfigurator.Build();
 
             OnStart(gamePath);
 
@@ -174,7 +174,7 @@ namespace GameUpdateService.Updaters.Lineage1
 
         private IL1Subscriber GetSubscriber(L1UpdatePhase phase)
         {
-            return _L1SubscribeOptions.GetSubscriber(phase);
+            return _SubscribeProvider.GetSubscriber(phase);
         }
 
         private void InvokeUpdateEvent(IL1UpdateState sender, Action<IL1Subscriber> eventInvoker)

@@ -16,7 +16,7 @@ namespace GameUpdateService.Updaters.Lineage1
 
         public static readonly TimeSpan IntervalTimeSpan = TimeSpan.FromMilliseconds(RefreshInterval);
 
-        private DateTime _LastModifiedTime = DateTime.MinValue;
+        private DateTime _LastRefreshTime = DateTime.MinValue;
 
         private int _UpdateCount;
 
@@ -92,9 +92,9 @@ namespace GameUpdateService.Updaters.Lineage1
                 await _LockSlim.WaitAsync();
                 // Throttles provider queries to one per RefreshInterval; calls in between reuse
                 // the last count.
-                if (DateTime.Now - _LastModifiedTime > IntervalTimeSpan)
+                if (DateTime.Now - _LastRefreshTime > IntervalTimeSpan)
                 {
-                    _LastModifiedTime = DateTime.Now;
+                    _LastRefreshTime = DateTime.Now;
                     await Refresh();
                 }
 

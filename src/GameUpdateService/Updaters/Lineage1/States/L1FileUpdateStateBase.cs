@@ -67,13 +67,13 @@ namespace GameUpdateService.Updaters.Lineage1.States
             // Based on the last finish callback; no callback leaves None, which counts as Error.
             var result = ConvertResult(LastUpdateModuleState);
             // Any reported error forces Error, even when the module finished with success.
-            var enumerable = info.GetErrors().OfType<ExceptionInfo>().Select(x => new L1UpdateException(x.GetCode(), x.GetMessage()));
-            if (enumerable.Any())
+            var errors = info.GetErrors().OfType<ExceptionInfo>().Select(x => new L1UpdateException(x.GetCode(), x.GetMessage()));
+            if (errors.Any())
             {
                 result = L1ResultState.Error;
             }
 
-            LastResult = new L1UpdateResult(result, enumerable);
+            LastResult = new L1UpdateResult(result, errors);
 
             OnCompleted(LastResult);
             // Subscribers see the result before the state moves on.
