@@ -57,7 +57,7 @@ namespace GameUpdateService.Updaters.SetupFileDownloader
         #region Kamuse method
         private bool GameInstallerDownloadByKamuse()
         {
-            GridDownload.OnEngineUpdateInitialized += OnGridDown_EngineInitilaizedProgress;
+            GridDownload.OnEngineUpdateInitialized += OnGridDown_EngineUpdateInitialized;
             GridDownload.OnEngineUpdateCompleted += OnGridDown_EngineCompleted;
             GridDownload.OnEngineUpdateProgress += OnGridDown_EngineUpdateProgress;
             GridDownload.OnEngineUpdateCreateDirFailed += OnGridDown_EngineUpdateCreateDirFailed;
@@ -96,7 +96,7 @@ namespace GameUpdateService.Updaters.SetupFileDownloader
         }
         private void DisposeKamuseDownloads()
         {
-            GridDownload.OnEngineUpdateInitialized -= OnGridDown_EngineInitilaizedProgress;
+            GridDownload.OnEngineUpdateInitialized -= OnGridDown_EngineUpdateInitialized;
             GridDownload.OnEngineUpdateCompleted -= OnGridDown_EngineCompleted;
             GridDownload.OnEngineUpdateProgress -= OnGridDown_EngineUpdateProgress;
             GridDownload.OnEngineUpdateCreateDirFailed -= OnGridDown_EngineUpdateCreateDirFailed;
@@ -217,7 +217,7 @@ namespace GameUpdateService.Updaters.SetupFileDownloader
         private void OnGridDown_EngineCompleted()
         {
         }
-        private void OnGridDown_EngineInitilaizedProgress(ref ST_GDX_ENGINE_UPDATE_INITIALIZE data)
+        private void OnGridDown_EngineUpdateInitialized(ref ST_GDX_ENGINE_UPDATE_INITIALIZE data)
         {
         }
         #endregion
