@@ -1,4 +1,4 @@
 using Xunit;
 
-// The stand-in servers, the registry and US4GameInfoStream's request list are shared: tests run one at a time.
+// The stand-in servers and the registry are shared: tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
